@@ -1,0 +1,7 @@
+namespace Curtain.Systems.Cryptography
+{
+    public enum AsymmetricCryptogramType
+    {
+        RSA,
+    }
+}

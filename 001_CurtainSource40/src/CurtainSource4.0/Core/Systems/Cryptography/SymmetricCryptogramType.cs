@@ -1,0 +1,13 @@
+namespace Curtain.Systems.Cryptography
+{
+    public enum SymmetricCryptogramType
+    {
+        Rijndael,
+
+        Aes,
+
+        DES,
+
+        TripleDES
+    }
+}

@@ -1,0 +1,10 @@
+namespace Curtain.Framework.Barcode.QRCode
+{
+    public enum QRECLevel
+    {
+        L = 1,
+        M = 2,
+        Q = 3,
+        H = 4
+    }
+}

@@ -1,0 +1,9 @@
+namespace Curtain.Framework.Zip
+{
+    public enum TargetExistsDoMode
+    {
+        Stop,
+        Cover,
+        SaveAs
+    }
+}
