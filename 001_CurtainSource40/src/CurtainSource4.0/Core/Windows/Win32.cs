@@ -9,6 +9,10 @@ namespace Curtain.Windows
     /// </summary>
     public static class Win32
     {
+        /// <summary>
+        /// 还原窗体(ShowWindowAsync的nCmdShow)。
+        /// </summary>
+        public const int SW_RESTORE = 9;
         #region DLLImport
         /// <summary>
         /// 取得相关窗体句柄。
