@@ -80,7 +80,7 @@ namespace Curtain.Windows
         public static String GetAssemblyDirectory(this Assembly assembly, Boolean hasPath = true)
         {
             if (hasPath)
-                return Path.GetDirectoryName(new Uri(assembly.CodeBase).LocalPath) + "\\";
+                return Path.GetDirectoryName(new Uri(assembly.CodeBase).LocalPath) + Path.DirectorySeparatorChar;
             else
                 return Path.GetDirectoryName(new Uri(assembly.CodeBase).LocalPath);
 

@@ -150,7 +150,7 @@ namespace Curtain.Windows
         {
             if (!string.IsNullOrEmpty(value) && (value[0] == ' ' || value[value.Length - 1] == ' '))
                 value = "'" + value + "'";
-            return (Win32.WritePrivateProfileString(section, key, encoding.GetBytes(value), filePath) > 0);
+            return (Win32.WritePrivateProfileString(section, key, encoding.GetBytes(value + "\0"), filePath) > 0);
         }
 
 
@@ -172,7 +172,7 @@ namespace Curtain.Windows
         public static bool ReadINI(string section, string key, string defValue, out string refValue, int size, string filePath, Encoding encoding)
         {
             byte[] buffer = new byte[size];
-            var result = Win32.GetPrivateProfileString(section, key, string.IsNullOrEmpty(defValue) ? null : encoding.GetBytes(defValue), buffer, size, filePath);
+            var result = Win32.GetPrivateProfileString(section, key, string.IsNullOrEmpty(defValue) ? null : encoding.GetBytes(defValue + "\0"), buffer, size, filePath);
             refValue = encoding.GetString(buffer, 0, result);
             return (result > 0);
         }

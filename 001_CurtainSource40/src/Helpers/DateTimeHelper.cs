@@ -90,7 +90,7 @@ namespace Curtain.Helpers
         public static int WeekIndexOfYearOne(DateTime date)
         {
             DateTime January = new DateTime(date.Year, 1, 1);                   //1月1日
-            int index = ((date.Date - January).Days + DayIndexInWeek(January)) / 7;
+            int index = ((date.Date - January).Days + DayIndexInWeek(January) - 1) / 7 + 1;
             if (index > 52)
             {
                 DateTime nextYear = new DateTime(date.Year + 1, 1, 1);
@@ -114,11 +114,11 @@ namespace Curtain.Helpers
             //开始日期就是 1 月 1 日的情况
             if (January.DayOfWeek == WeekBegin)
             {
-                return (((date.Date - January).Days) + 1) / 7 + 1;
+                return ((date.Date - January).Days) / 7 + 1;
             }
 
             January = January.AddDays(8 - DayIndexInWeek(January));             //当年第一个周开始日
-            if (date >= January) return (((date.Date - January).Days) + 1) / 7 + 1;
+            if (date >= January) return ((date.Date - January).Days) / 7 + 1;
             else return -WeekIndexOfYear(January.AddDays(-7));
         }
 
@@ -134,7 +134,7 @@ namespace Curtain.Helpers
             int result = days / 7;
             DateTime nextYear = new DateTime(year + 1, 1, 1);                                                           //下一年的第一天
             if (nextYear.DayOfWeek == WeekBegin) return result;                                                         //如果第一天就是 周开始日，则直接返回
-            return result - 1;
+            return result;
         }
 
         /// <summary>
@@ -162,7 +162,7 @@ namespace Curtain.Helpers
         {
             DateTime firstDateMonth = new DateTime(date.Year, date.Month, 1);               //当月1号
             int index = (date.Date - firstDateMonth).Days + DayIndexInWeek(firstDateMonth);
-            index = index / 7;
+            index = (index - 1) / 7 + 1;
             if (index > 4)
             {
                 DateTime nextMonth = firstDateMonth.AddMonths(1);
@@ -184,7 +184,7 @@ namespace Curtain.Helpers
             int result = days / 7;
             DateTime nextMonth = new DateTime(year, month, 1).AddMonths(1);                                                     //下一月的第一天
             if (nextMonth.DayOfWeek == WeekBegin) return result;                                                                //如果第一天就是 周开始日，则直接返回
-            return result - 1;
+            return result;
         }
         #endregion
 
@@ -205,12 +205,12 @@ namespace Curtain.Helpers
             //开始日期就是 1 号的情况
             if (January.DayOfWeek == WeekBegin)
             {
-                return (((date.Date - January).Days) + 1) / 7 + 1;
+                return ((date.Date - January).Days) / 7 + 1;
             }
 
             //第一个 开始日（默认周日） 月的索引
             January = January.AddDays(8 - DayIndexInWeek(January));                     //当月第一个周开始日
-            if (date >= January) return ((date.Date - January).Days + 1) / 7 + 1;
+            if (date >= January) return (date.Date - January).Days / 7 + 1;
             else return -WeekIndexOfMonth(January.AddDays(-7));
         }
 

@@ -693,7 +693,7 @@ namespace Curtain.Log
         {
             try {
                 var dir = (state ?? "").ToString();
-                var parent = Path.GetDirectoryName(dir);
+                var parent = dir;
                 var pattern = FilePrefix + "_*_" + FileSuffix + _extension;
                 var files = System.IO.Directory.GetFiles(parent, pattern);
                 DateTime expiredTime;

@@ -445,7 +445,7 @@ namespace Curtain.Helpers
                     int power = value.Length;
                     foreach (char _i in value)
                     {
-                        int _index = Array.IndexOf(CHAR_CODE, _i);
+                        int _index = Array.IndexOf(CHAR_CODE, char.ToUpper(_i));
                         sum += _index * (int)MathHelper.Pow(dec, --power);
                     }
                     return sum;
@@ -479,7 +479,7 @@ namespace Curtain.Helpers
                     int power = value.Length;
                     foreach (char _i in value)
                     {
-                        int _index = Array.IndexOf(CHAR_CODE, _i);
+                        int _index = Array.IndexOf(CHAR_CODE, char.ToUpper(_i));
                         sum += _index * (long)MathHelper.Pow(dec, --power);
                     }
                     return sum;
@@ -505,7 +505,7 @@ namespace Curtain.Helpers
             int power = value.Length;
             foreach (char _i in value)
             {
-                int _index = Array.IndexOf(CHAR_CODE, _i);
+                int _index = Array.IndexOf(CHAR_CODE, char.ToUpper(_i));
                 sum += _index * MathHelper.Pow(dec, --power);
             }
             return sum;

@@ -27,7 +27,7 @@ namespace Curtain.Systems.Serialization
         /// <returns>序列化内容字符串</returns>
         public static string SerializeString(Object value)
         {
-            return ConvertHelper.ToString(Serialize(value));
+            return ConvertHelper.ToBase64(Serialize(value));
         }
 
         /// <summary>
@@ -79,7 +79,7 @@ namespace Curtain.Systems.Serialization
         /// <returns>反序列化指定类型对象</returns>
         public static T Deserialize<T>(string data)
         {
-            return Deserialize<T>(ConvertHelper.ToBytes(data));
+            return Deserialize<T>(ConvertHelper.ToBytesFromBase64(data));
         }
 
         /// <summary>

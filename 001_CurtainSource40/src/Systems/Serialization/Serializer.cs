@@ -14,7 +14,7 @@ namespace Curtain.Systems.Serialization
 
         public static string SerializeString(object value)
         {
-            return ConvertHelper.ToString(Serialize(value));
+            return DefaultSerializationType == SerializationType.BinaryFormatter ? BinaryFormatter.SerializeString(value) : ConvertHelper.ToString(Serialize(value));
         }
 
         public static byte[] Serialize(object value)
@@ -50,7 +50,7 @@ namespace Curtain.Systems.Serialization
 
         public static T Deserialize<T>(string data)
         {
-            return Deserialize<T>(ConvertHelper.ToBytes(data));
+            return DefaultSerializationType == SerializationType.BinaryFormatter ? BinaryFormatter.Deserialize<T>(data) : Deserialize<T>(ConvertHelper.ToBytes(data));
         }
 
         public static T Deserialize<T>(byte[] bytes)
