@@ -48,7 +48,6 @@ namespace Curtain.Framework.Framework.Async
                 {
                     AsyncFactory.AsyncList.Remove(FactoryCode);
                 }
-                Method.EndInvoke(Result);
             }
             finally
             {
@@ -131,7 +130,6 @@ namespace Curtain.Framework.Framework.Async
                 {
                     AsyncFactory.AsyncList.Remove(FactoryCode);
                 }
-                Method.EndInvoke(Result);
             }
             finally
             {

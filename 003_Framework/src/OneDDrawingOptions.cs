@@ -1,5 +1,5 @@
 using System;
-using Curtain.Framework.BaseEntity;
+using Curtain.Framework.Barcode;
 
 namespace Curtain.Framework.Barcode.OneD
 {

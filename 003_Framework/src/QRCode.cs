@@ -1,6 +1,6 @@
 using System;
 using System.Drawing;
-using Curtain.Framework.BaseEntity;
+using Curtain.Framework.Barcode;
 using Curtain.Helpers;
 using ZXing;
 using ZXing.Common;

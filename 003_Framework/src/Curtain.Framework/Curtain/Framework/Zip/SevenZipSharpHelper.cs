@@ -33,6 +33,7 @@ namespace Curtain.Framework.Zip
             using (MemoryStream inStream = new MemoryStream())
             {
                 ZipFileHelper.Serialize(inStream, value);
+                inStream.Position = 0;
                 using (MemoryStream outStream = new MemoryStream())
                 {
                     Zip(inStream, outStream, zipPassword, zipType, level);
@@ -94,7 +95,7 @@ namespace Curtain.Framework.Zip
         {
             var sz = new SevenZipCompressor
             {
-                ArchiveFormat = zipType,
+                ArchiveFormat = (OutArchiveFormat)zipType,
                 CompressionLevel = GetLevel(level)
             };
             sz.CompressStream(inStream, outStream, zipPassword);
@@ -133,7 +134,7 @@ namespace Curtain.Framework.Zip
             }
             if (File.Exists(zipedFile))
             {
-                if (tedMode == TargetExistsDoMode.NotCreate)
+                if (tedMode == TargetExistsDoMode.Stop)
                 {
                     return -4;
                 }
@@ -145,7 +146,7 @@ namespace Curtain.Framework.Zip
 
             var sz = new SevenZipCompressor
             {
-                ArchiveFormat = zipType,
+                ArchiveFormat = (OutArchiveFormat)zipType,
                 CompressionLevel = GetLevel(level)
             };
             if (string.IsNullOrEmpty(zipPassword))
@@ -188,7 +189,7 @@ namespace Curtain.Framework.Zip
             }
             if (File.Exists(zipedFile))
             {
-                if (tedMode == TargetExistsDoMode.NotCreate)
+                if (tedMode == TargetExistsDoMode.Stop)
                 {
                     return -4;
                 }
@@ -200,7 +201,7 @@ namespace Curtain.Framework.Zip
 
             var sz = new SevenZipCompressor
             {
-                ArchiveFormat = zipType,
+                ArchiveFormat = (OutArchiveFormat)zipType,
                 CompressionLevel = GetLevel(level)
             };
             sz.CompressDirectory(tozipDirectory, zipedFile, zipPassword);
@@ -356,7 +357,7 @@ namespace Curtain.Framework.Zip
             }
             if (Directory.Exists(unzipDirectory))
             {
-                if (tedMode == TargetExistsDoMode.NotCreate)
+                if (tedMode == TargetExistsDoMode.Stop)
                 {
                     return -4;
                 }

@@ -122,7 +122,7 @@ namespace Curtain.Framework.Zip
             }
             if (File.Exists(zipedFile))
             {
-                if (tedMode == TargetExistsDoMode.NotCreate)
+                if (tedMode == TargetExistsDoMode.Stop)
                 {
                     return -4;
                 }
@@ -171,7 +171,7 @@ namespace Curtain.Framework.Zip
 
             if (File.Exists(zipedFile))
             {
-                if (tedMode == TargetExistsDoMode.NotCreate)
+                if (tedMode == TargetExistsDoMode.Stop)
                 {
                     return -4;
                 }
@@ -388,7 +388,7 @@ namespace Curtain.Framework.Zip
             }
             if (Directory.Exists(unzipDirectory))
             {
-                if (tedMode == TargetExistsDoMode.NotCreate)
+                if (tedMode == TargetExistsDoMode.Stop)
                 {
                     return -4;
                 }
@@ -421,15 +421,15 @@ namespace Curtain.Framework.Zip
                         }
                         else
                         {
-                            if (File.Exists(filePath))
+                            if (tedMode != TargetExistsDoMode.Cover && File.Exists(filePath))
                             {
                                 filePath = ZipFileHelper.GetSaveAsFileName(filePath);
                             }
-                            using (FileStream fs = File.Open(filePath, FileMode.OpenOrCreate, FileAccess.ReadWrite))
+                            using (FileStream fs = File.Open(filePath, FileMode.Create, FileAccess.ReadWrite))
                             {
                                 zipStream.CopyTo(fs);
                                 fs.Flush();
-                                n = n;
+                                n++;
                             }
                         }
                     }

@@ -27,6 +27,11 @@ namespace Curtain.Framework.Barcode.QRCode
             get;
         }
 
+        public int Pixel2
+        {
+            get;
+        }
+
         public int Width
         {
             get;
@@ -73,6 +78,7 @@ namespace Curtain.Framework.Barcode.QRCode
         {
             this.Data = new bool[size, size];
             this.Size = size;
+            this.Pixel2 = size * 2;
         }
 
         public void SetAllValue(bool value)

@@ -1,0 +1,66 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using Curtain.Framework.Framework.Async;
+using Xunit;
+
+namespace Curtain.Tests.Framework
+{
+    /// <summary>AsyncInvoker&lt;T&gt; and AsyncInvoker&lt;K,T&gt;: invoke, callback, IsDoing, cancel.</summary>
+    public class AsyncInvokerTests
+    {
+        [Fact]
+        public void InvokeRunsMethodAndHandsResultToCallback()
+        {
+            var gate = new ManualResetEventSlim();
+            var called = new ManualResetEventSlim();
+            int result = 0;
+            var invoker = new AsyncInvoker<int>("t", () => { gate.Wait(); return 42; }, r => { result = r; called.Set(); });
+
+            invoker.Invoke();
+            Assert.True(invoker.IsDoing);
+            gate.Set();
+
+            Assert.True(called.Wait(5000));
+            Assert.Equal(42, result);
+            Assert.True(SpinWait.SpinUntil(() => !invoker.IsDoing, 5000));
+        }
+
+        [Theory]
+        [InlineData("abcd", 4)]
+        [InlineData(5, -1)] // not a K: the method gets default(K)
+        public void InvokeWithArgumentPassesItOn(object arg, int expected)
+        {
+            var called = new ManualResetEventSlim();
+            int result = 0;
+            var invoker = new AsyncInvoker<string, int>("t", s => s?.Length ?? -1, r => { result = r; called.Set(); });
+
+            invoker.Invoke(arg);
+
+            Assert.True(called.Wait(5000));
+            Assert.Equal(expected, result);
+        }
+
+        [Fact]
+        public void CancelReturnsAtOnceAndTheCallbackNeverRuns()
+        {
+            var gate = new ManualResetEventSlim();
+            int callbacks = 0, finished = 0;
+            var first = new AsyncInvoker<int>("t", () => { gate.Wait(); Interlocked.Increment(ref finished); return 1; },
+                r => Interlocked.Increment(ref callbacks));
+            var second = new AsyncInvoker<int, int>("t", k => { gate.Wait(); Interlocked.Increment(ref finished); return k; },
+                r => Interlocked.Increment(ref callbacks));
+            first.Invoke();
+            second.Invoke(2);
+
+            Assert.True(Task.Run(() => first.CancelInvoke() && second.CancelInvoke()).Wait(3000));
+            Assert.True(first.Cancel && second.Cancel);
+            Assert.False(first.IsDoing || second.IsDoing);
+
+            gate.Set();
+            Assert.True(SpinWait.SpinUntil(() => finished == 2, 5000));
+            Thread.Sleep(300);
+            Assert.Equal(0, callbacks);
+        }
+    }
+}
