@@ -257,6 +257,12 @@ namespace Curtain.DataAccess
                 case DataBaseType.SQLServer: // SQLServer
                     return new SQLServer();
 
+                case DataBaseType.MySql: // MySql
+                    return new MySql();
+
+                case DataBaseType.SQLite: // SQLite
+                    return new SQLite();
+
                 default:
                     throw new NotSupportedException(databaseType.ToString());
             }
@@ -306,6 +312,12 @@ namespace Curtain.DataAccess
                 case DataBaseType.SQLServer: // SQLServer
                     return new SQLServer(connectionString);
 
+                case DataBaseType.MySql: // MySql
+                    return new MySql(connectionString);
+
+                case DataBaseType.SQLite: // SQLite
+                    return new SQLite(connectionString);
+
                 default:
                     throw new NotSupportedException(databaseType.ToString());
             }
@@ -338,6 +350,16 @@ namespace Curtain.DataAccess
                     if (connectionParameters.Length != 4)
                         throw new ArgumentNullException("connectionParameters");
                     return new SQLServer(connectionParameters[0], connectionParameters[1], connectionParameters[2], connectionParameters[3]);
+
+                case DataBaseType.MySql: // MySql
+                    if (connectionParameters.Length != 5)
+                        throw new ArgumentNullException("connectionParameters");
+                    return new MySql(connectionParameters[0], connectionParameters[1], connectionParameters[2], connectionParameters[3], connectionParameters[4]);
+
+                case DataBaseType.SQLite: // SQLite
+                    if (connectionParameters.Length != 2)
+                        throw new ArgumentNullException("connectionParameters");
+                    return new SQLite(connectionParameters[0], connectionParameters[1]);
 
                 default:
                     throw new NotSupportedException(databaseType.ToString());
@@ -378,6 +400,18 @@ namespace Curtain.DataAccess
 
                     return string.Format(SQLServer.ConnectionFormatString, connectionParams[0], connectionParams[1], connectionParams[2], connectionParams[3]);
 
+                case DataBaseType.MySql:
+                    if (connectionParams == null || connectionParams.Length != 5)
+                        throw new ArgumentNullException("connectionParams");
+
+                    return string.Format(MySql.ConnectionFormatString, connectionParams[0], connectionParams[1], connectionParams[2], connectionParams[3], connectionParams[4]);
+
+                case DataBaseType.SQLite:
+                    if (connectionParams == null || connectionParams.Length != 2)
+                        throw new ArgumentNullException("connectionParams");
+
+                    return new SQLite(connectionParams[0], connectionParams[1]).ConnectionString;
+
                 default:
                     throw new NotSupportedException();
             }
@@ -397,6 +431,7 @@ namespace Curtain.DataAccess
         /// <returns></returns>
         public string GetInsertSelectSqlStr(string table_name, string selectSql)
         {
+            string sourceSql = selectSql;
             selectSql = selectSql.ToLower();
             StringBuilder sbFieldSql = new StringBuilder("(");
 
@@ -433,7 +468,7 @@ namespace Curtain.DataAccess
             sbSql.AppendLine(table_name);
             sbSql.Append(sbFieldSql);
             sbSql.AppendLine(@")");
-            sbSql.Append(selectSql);
+            sbSql.Append(sourceSql);
 
             return sbSql.ToString();
         }
@@ -555,10 +590,10 @@ namespace Curtain.DataAccess
                 if (string.IsNullOrEmpty(item.ParameterName))
                     continue;
 
+                SetParameterName(item, ParameterPrefix);
+
                 if (table.Columns.Contains(item.SourceName) == false)
                     throw new ArgumentException("数据源中不存在列名[" + item.SourceName + "]");
-
-                SetParameterName(item, ParameterPrefix);
             }
 
             int ret = 0;
@@ -611,10 +646,10 @@ namespace Curtain.DataAccess
                 if (string.IsNullOrEmpty(item.ParameterName))
                     continue;
 
+                SetParameterName(item, ParameterPrefix);
+
                 if (table.Columns.Contains(item.SourceName) == false)
                     throw new ArgumentException("数据源中不存在列名[" + item.SourceName + "]");
-
-                SetParameterName(item, ParameterPrefix);
             }
 
             int ret = 0;
@@ -665,10 +700,10 @@ namespace Curtain.DataAccess
                 if (string.IsNullOrEmpty(item.ParameterName))
                     continue;
 
+                SetParameterName(item, ParameterPrefix);
+
                 if (table.Columns.Contains(item.SourceName) == false)
                     throw new ArgumentException("数据源中不存在列名[" + item.SourceName + "]");
-
-                SetParameterName(item, ParameterPrefix);
             }
 
             int ret = 0;
@@ -716,10 +751,10 @@ namespace Curtain.DataAccess
                 if (string.IsNullOrEmpty(item.ParameterName))
                     continue;
 
+                SetParameterName(item, ParameterPrefix);
+
                 if (table.Columns.Contains(item.SourceName) == false)
                     throw new ArgumentException("数据源中不存在列名[" + item.SourceName + "]");
-
-                SetParameterName(item, ParameterPrefix);
             }
 
             int ret = 0;
@@ -771,10 +806,10 @@ namespace Curtain.DataAccess
                 if (string.IsNullOrEmpty(item.ParameterName))
                     continue;
 
+                SetParameterName(item, ParameterPrefix);
+
                 if (table.Columns.Contains(item.SourceName) == false)
                     throw new ArgumentException("数据源中不存在列名[" + item.SourceName + "]");
-
-                SetParameterName(item, ParameterPrefix);
             }
 
             int ret = 0;
@@ -825,10 +860,10 @@ namespace Curtain.DataAccess
                 if (string.IsNullOrEmpty(item.ParameterName))
                     continue;
 
+                SetParameterName(item, ParameterPrefix);
+
                 if (table.Columns.Contains(item.SourceName) == false)
                     throw new ArgumentException("数据源中不存在列名[" + item.SourceName + "]");
-
-                SetParameterName(item, ParameterPrefix);
             }
 
             int ret = 0;
@@ -884,10 +919,10 @@ namespace Curtain.DataAccess
                 if (string.IsNullOrEmpty(item.ParameterName))
                     continue;
 
+                SetParameterName(item, ParameterPrefix);
+
                 if (type.GetProperty(item.SourceName) == null)
                     throw new ArgumentException("数据源中不存在列名[" + item.SourceName + "]");
-
-                SetParameterName(item, ParameterPrefix);
             }
 
             int ret = 0;
@@ -945,10 +980,10 @@ namespace Curtain.DataAccess
                 if (string.IsNullOrEmpty(item.ParameterName))
                     continue;
 
+                SetParameterName(item, ParameterPrefix);
+
                 if (type.GetProperty(item.SourceName) == null)
                     throw new ArgumentException("数据源中不存在列名[" + item.SourceName + "]");
-
-                SetParameterName(item, ParameterPrefix);
             }
 
             int ret = 0;
@@ -1004,10 +1039,10 @@ namespace Curtain.DataAccess
                 if (string.IsNullOrEmpty(item.ParameterName))
                     continue;
 
+                SetParameterName(item, ParameterPrefix);
+
                 if (type.GetProperty(item.SourceName) == null)
                     throw new ArgumentException("数据源中不存在列名[" + item.SourceName + "]");
-
-                SetParameterName(item, ParameterPrefix);
             }
 
             int ret = 0;
@@ -1199,10 +1234,10 @@ namespace Curtain.DataAccess
                 if (string.IsNullOrEmpty(item.ParameterName))
                     continue;
 
+                SetParameterName(item, ParameterPrefix);
+
                 if (tableSource.Columns.Contains(item.SourceName) == false)
                     throw new ArgumentException("数据源中不存在列名[" + item.SourceName + "]");
-
-                SetParameterName(item, ParameterPrefix);
             }
 
             int ret = 0;
@@ -1243,10 +1278,10 @@ namespace Curtain.DataAccess
                 if (string.IsNullOrEmpty(item.ParameterName))
                     continue;
 
+                SetParameterName(item, ParameterPrefix);
+
                 if (table.Columns.Contains(item.SourceName) == false)
                     throw new ArgumentException("数据源中不存在列名[" + item.SourceName + "]");
-
-                SetParameterName(item, ParameterPrefix);
             }
 
             int ret = 0;
@@ -1290,10 +1325,10 @@ namespace Curtain.DataAccess
                 if (string.IsNullOrEmpty(item.ParameterName))
                     continue;
 
+                SetParameterName(item, ParameterPrefix);
+
                 if (type.GetProperty(item.SourceName) == null)
                     throw new ArgumentException("数据源中不存在列名[" + item.SourceName + "]");
-
-                SetParameterName(item, ParameterPrefix);
             }
 
             int ret = 0;

@@ -1,7 +1,7 @@
 namespace Curtain.DataAccess
 {
     using Curtain.DataAccess.SqlHelpers;
-    using Oracle.ManagedDataAccess.Client;
+    using global::Oracle.ManagedDataAccess.Client;
     using System;
     using System.Collections.Generic;
     using System.Data;
@@ -437,7 +437,7 @@ namespace Curtain.DataAccess
                 }
                 else
                 {
-                    where1 = $"{where} and rownum <= {end}";
+                    where1 = $"({where}) and rownum <= {end}";
                 }
 
                 sql = "select rownum as rowno, " + select + " from " + from + " where " + where1;

@@ -749,11 +749,11 @@ namespace Curtain.DataAccess
                     }
                 case DataType.Float:
                     {
-                        return SqlDbType.Float;
+                        return SqlDbType.Real;
                     }
                 case DataType.Double:
                     {
-                        return SqlDbType.Real;
+                        return SqlDbType.Float;
                     }
                 case DataType.Char:
                     {
@@ -801,7 +801,7 @@ namespace Curtain.DataAccess
                     }
                 case DataType.TimeStamp:
                     {
-                        return SqlDbType.Timestamp;
+                        return SqlDbType.DateTime2;
                     }
                 case DataType.GUID:
                     {
@@ -859,11 +859,11 @@ namespace Curtain.DataAccess
                     }
                 case SqlDbType.Float:
                     {
-                        return DataType.Float;
+                        return DataType.Double;
                     }
                 case SqlDbType.Real:
                     {
-                        return DataType.Double;
+                        return DataType.Float;
                     }
                 case SqlDbType.Char:
                     {
@@ -909,7 +909,7 @@ namespace Curtain.DataAccess
                     {
                         return DataType.Time;
                     }
-                case SqlDbType.Timestamp:
+                case SqlDbType.DateTime2:
                     {
                         return DataType.TimeStamp;
                     }

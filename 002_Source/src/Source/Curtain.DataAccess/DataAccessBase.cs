@@ -221,6 +221,7 @@ namespace Curtain.DataAccess
             {
                 ToolHelper.WriteLine_Debug(this, "rollback transaction");
                 this.Transaction.Rollback();
+                this.Transaction = null;
                 ToolHelper.WriteLine_Debug(this, "transaction is rollbacked");
             }
             catch (Exception exception)
@@ -243,6 +244,7 @@ namespace Curtain.DataAccess
             {
                 ToolHelper.WriteLine_Debug(this, "commit transaction");
                 this.Transaction.Commit();
+                this.Transaction = null;
                 ToolHelper.WriteLine_Debug(this, "transaction is commited");
             }
             catch (Exception exception)
@@ -606,7 +608,7 @@ namespace Curtain.DataAccess
                 return default(T);
             }
 
-            return (T)value;
+            return value is T result ? result : (T)Convert.ChangeType(value, Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T));
         }
         #endregion
     }
