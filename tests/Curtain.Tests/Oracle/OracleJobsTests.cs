@@ -175,5 +175,26 @@ namespace Curtain.Tests.Oracle
                 Assert.Contains("values ('washer', 2, to_date('2026-01-02 03:04:05', 'yyyy-mm-dd hh24:mi:ss'))", ex.Message);
             }
         }
+
+        /// <summary>rownum paging cannot run on PostgreSQL: the SQL text the provider builds.</summary>
+        [Theory]
+        [InlineData(0, null, "select rownum as rowno, a from t where (a = 1 or b = 2) and rownum <= 5")]
+        [InlineData(10, null, "select * from (select rownum as rowno, a from t where (a = 1 or b = 2) and rownum <= 15) t_end where t_end.rowno > 10")]
+        [InlineData(10, "a", "select * from (select rownum as rowno, t_source.* from (select a from t where a = 1 or b = 2 order by a) t_source where rownum <= 15) t_end where t_end.rowno > 10")]
+        public void PagingSql_Rownum(int begin, string orderby, string expected)
+        {
+            Assert.Equal(expected, new global::Curtain.DataAccess.Oracle().GetSelectPageBeginSql(begin, 5, "a", "t", "a = 1 or b = 2", orderby));
+        }
+
+        /// <summary>seq.nextval / seq.currval from dual cannot run on PostgreSQL: the SQL the provider sends.</summary>
+        [Fact]
+        public void SequenceSql_FromDual()
+        {
+            using (DA da = DA.Create(DataBaseType.Oracle, Parts))
+            {
+                Assert.Contains("select t002o_seq.nextval from dual", Assert.Throws<CDASQLException>(() => da.GetSequenceNextval("t002o_seq")).Message);
+                Assert.Contains("select t002o_seq.currval from dual", Assert.Throws<CDASQLException>(() => da.GetSequenceCurrval("t002o_seq")).Message);
+            }
+        }
     }
 }
