@@ -24,6 +24,7 @@ namespace Curtain.Net.Sockets.PLC.Model
         public static T CreateModel<T>() where T : IClientModel, new()
         {
             Type type = typeof(T);
+            lock (_factory)//多个线程同时创建客户端
             if (_factory.ContainsKey(type))
             {
                 return (T)_factory[type];
@@ -148,7 +149,7 @@ namespace Curtain.Net.Sockets.PLC.Model
         /// <param name="value">要写入的数据</param>
         /// <param name="length">写入长度</param>
         /// <returns></returns>
-        public virtual PLCMessage<TValue> GetWriteMessage<TValue>(char code, int number, TValue value, int length = 0) => GetWriteMessage<TValue>(code.ToString(), number.ToString(), value, 0);
+        public virtual PLCMessage<TValue> GetWriteMessage<TValue>(char code, int number, TValue value, int length = 0) => GetWriteMessage<TValue>(code.ToString(), number.ToString(), value, length);
 
         /// <summary>
         /// 创建写入命令参数
@@ -177,7 +178,7 @@ namespace Curtain.Net.Sockets.PLC.Model
             var matches = regex.Matches(code);
             if (matches.Count > 0)
             {
-                return GetWriteMessage<TValue>(matches[0].Groups[1].Value, matches[0].Groups[2].Value, value, 0);
+                return GetWriteMessage<TValue>(matches[0].Groups[1].Value, matches[0].Groups[2].Value, value, length);
             }
             throw new NotSupportedException(typeof(TValue).Name + $"[{code}]");
         }
@@ -188,7 +189,7 @@ namespace Curtain.Net.Sockets.PLC.Model
         /// <param name="value">要写入的数据</param>
         /// <param name="length">写入长度</param>
         /// <returns></returns>
-        public virtual PLCMessage<string> GetWriteMessage(char code, int number, string value, Encoding encoding, int length = 0) => GetWriteMessage(code.ToString(), number.ToString(), value, encoding, 0);
+        public virtual PLCMessage<string> GetWriteMessage(char code, int number, string value, Encoding encoding, int length = 0) => GetWriteMessage(code.ToString(), number.ToString(), value, encoding, length);
 
         /// <summary>
         /// 创建写入命令参数
@@ -214,7 +215,7 @@ namespace Curtain.Net.Sockets.PLC.Model
             var matches = regex.Matches(code);
             if (matches.Count > 0)
             {
-                return GetWriteMessage(matches[0].Groups[1].Value, matches[0].Groups[2].Value, value,encoding, 0);
+                return GetWriteMessage(matches[0].Groups[1].Value, matches[0].Groups[2].Value, value,encoding, length);
             }
             throw new NotSupportedException($"[{encoding.EncodingName}][{code}][{value}]");
         }

@@ -231,9 +231,9 @@ namespace Curtain.Net.Sockets.PLC
                         plc_m.CommandBytes = PLCModel.ToSendFromCommand(plc_m.Command);
                     }
                 }
-                ThreadLock?.Lock(-1);
-
                 Connect();
+
+                ThreadLock?.Lock(-1);
 
                 //发送命令数据
                 var resultSend = SendByClient(result.Data.CommandBytes);

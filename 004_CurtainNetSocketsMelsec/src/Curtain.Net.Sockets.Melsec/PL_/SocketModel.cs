@@ -180,7 +180,7 @@ namespace Curtain.Net.Sockets.PLC.Model.Melsec
                 Value = value,
                 Length = 1,
                 Command = "@" + value + "$",
-                CommandBytes= ToSendFromCommand(value)
+                CommandBytes= ToSendFromCommand("@" + value + "$")
             };
     }
 }

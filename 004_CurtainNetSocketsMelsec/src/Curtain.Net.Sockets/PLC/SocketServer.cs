@@ -189,6 +189,7 @@ namespace Curtain.Net.Sockets.PLC
                 }
                 catch (Exception ex)
                 {
+                    if (!Started || ss.Socket == null) return;//服务已停止
                     repeated++;
                     var message = new ServerMessageEventArgs()
                     { Type = ServerMessageType.Error,Code = "CNS-E-001", Message = "服务启动失败，尝试重启( "+ repeated.ToString()+" / "+ _repeated.ToString()+" )", Exception = ex, Server = ss };

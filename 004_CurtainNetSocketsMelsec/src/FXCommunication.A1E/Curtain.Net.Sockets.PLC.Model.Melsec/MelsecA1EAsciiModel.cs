@@ -33,7 +33,7 @@ namespace Curtain.Net.Sockets.PLC.Model.Melsec
         {
             if (m.PLCError)
             {
-                return 4;
+                return m.Head.EndsWith("5B") ? 4 : 0;
             }
             else if (m.MessageType == PLCMessageType.Read)
             {
@@ -41,7 +41,7 @@ namespace Curtain.Net.Sockets.PLC.Model.Melsec
             }
             else if (m.MessageType == PLCMessageType.Write || m.Head == "8100")
             {
-                return m.Length * 4;
+                return 0;
             }
             else
             {
@@ -115,9 +115,10 @@ namespace Curtain.Net.Sockets.PLC.Model.Melsec
 
             byte[] contentBytes = plc_m.ContentBytes;
             object value = null;
+            string content = string.Concat(Enumerable.Range(0, plc_m.Content.Length / 4).Reverse().Select(i => plc_m.Content.Substring(i * 4, 4)));
             if (plc_m.Value is bool)
             {
-                value = contentBytes[0] != 0;
+                value = (Convert.ToInt32(plc_m.Content, 16) & 1) != 0;
             }
             else if (plc_m.Value is byte)
             {
@@ -133,19 +134,19 @@ namespace Curtain.Net.Sockets.PLC.Model.Melsec
             }
             else if (plc_m.Value is int)
             {
-                value = Convert.ToInt32(plc_m.Content, 16);
+                value = Convert.ToInt32(content, 16);
             }
             else if (plc_m.Value is uint)
             {
-                value = Convert.ToUInt32(plc_m.Content, 16);
+                value = Convert.ToUInt32(content, 16);
             }
             else if (plc_m.Value is long)
             {
-                value = Convert.ToInt64(plc_m.Content, 16);
+                value = Convert.ToInt64(content, 16);
             }
             else if (plc_m.Value is ulong)
             {
-                value = Convert.ToUInt64(plc_m.Content, 16);
+                value = Convert.ToUInt64(content, 16);
             }
             else
             {
@@ -157,7 +158,7 @@ namespace Curtain.Net.Sockets.PLC.Model.Melsec
                 else if (type == typeof(string))
                 {
                     contentBytes = ConvertTool.HexStrToBytes(plc_m.Content, 2);
-                    value = System.Text.Encoding.ASCII.GetString(contentBytes);
+                    value = System.Text.Encoding.ASCII.GetString(ConvertTool.ReverseBy2(contentBytes));
                 }
             }
 
@@ -170,6 +171,67 @@ namespace Curtain.Net.Sockets.PLC.Model.Melsec
                 plc_m.Value = (TValue)value;
                 return;
             }
+        }
+
+        /// <summary>
+        /// 把Value写入发送数据Content（每个字4个16进制字符，低位字在前），返回字的个数
+        /// </summary>
+        /// <typeparam name="TValue">Value的类型</typeparam>
+        /// <param name="plc_m">PLC消息</param>
+        /// <param name="length">字符串的字数</param>
+        private int SetWriteValueToSendData<TValue>(PLCMessage<TValue> plc_m, int length)
+        {
+            object value = plc_m.Value;
+            byte[] bytes;
+            if (value is bool)
+            {
+                bytes = new byte[] { (byte)((bool)value ? 1 : 0), 0 };
+            }
+            else if (value is byte)
+            {
+                bytes = new byte[] { (byte)value, 0 };
+            }
+            else if (value is short)
+            {
+                bytes = BitConverter.GetBytes((short)value);
+            }
+            else if (value is ushort)
+            {
+                bytes = BitConverter.GetBytes((ushort)value);
+            }
+            else if (value is int)
+            {
+                bytes = BitConverter.GetBytes((int)value);
+            }
+            else if (value is uint)
+            {
+                bytes = BitConverter.GetBytes((uint)value);
+            }
+            else if (value is long)
+            {
+                bytes = BitConverter.GetBytes((long)value);
+            }
+            else if (value is ulong)
+            {
+                bytes = BitConverter.GetBytes((ulong)value);
+            }
+            else if (value is string)
+            {
+                bytes = Encoding.ASCII.GetBytes((string)value);
+                Array.Resize(ref bytes, Math.Max(length * 2, bytes.Length + bytes.Length % 2));
+            }
+            else
+            {
+                throw new NotSupportedException(typeof(TValue).Name);
+            }
+
+            StringBuilder sb = new StringBuilder();
+            for (int i = 0; i < bytes.Length; i += 2)
+            {
+                sb.Append((bytes[i] | bytes[i + 1] << 8).ToString("X4"));
+            }
+            plc_m.Content = sb.ToString();
+            return bytes.Length / 2;
         }
 
         /// <summary>

@@ -362,6 +362,80 @@ namespace Curtain.Net.Sockets.PLC.Model.Siemens
         }
 
         /// <summary>
+        /// 把Value转换为写入的Bytes（ContentBytes，高字节在前）
+        /// </summary>
+        /// <typeparam name="TValue">Value的类型</typeparam>
+        /// <param name="plc_m">PLC消息</param>
+        /// <param name="encoding">编码</param>
+        internal static void SetWriteValueToSendData<TValue>(PLCMessage<TValue> plc_m, System.Text.Encoding encoding)
+        {
+            object value = plc_m.Value;
+            byte[] contentBytes;
+            if (value is bool)
+            {
+                contentBytes = new byte[] { (byte)((bool)value ? 1 : 0) };
+            }
+            else if (value is byte)
+            {
+                contentBytes = new byte[] { (byte)value };
+            }
+            else if (value is short)
+            {
+                contentBytes = BitConverter.GetBytes((short)value);
+            }
+            else if (value is ushort)
+            {
+                contentBytes = BitConverter.GetBytes((ushort)value);
+            }
+            else if (value is int)
+            {
+                contentBytes = BitConverter.GetBytes((int)value);
+            }
+            else if (value is uint)
+            {
+                contentBytes = BitConverter.GetBytes((uint)value);
+            }
+            else if (value is long)
+            {
+                contentBytes = BitConverter.GetBytes((long)value);
+            }
+            else if (value is ulong)
+            {
+                contentBytes = BitConverter.GetBytes((ulong)value);
+            }
+            else if (value is float)
+            {
+                contentBytes = BitConverter.GetBytes((float)value);
+            }
+            else if (value is double)
+            {
+                contentBytes = BitConverter.GetBytes((double)value);
+            }
+            else if (value is string)
+            {
+                contentBytes = encoding.GetBytes((string)value);
+            }
+            else if (value is byte[])
+            {
+                contentBytes = (byte[])value;
+            }
+            else if (value is bool[])
+            {
+                contentBytes = ConvertTool.BoolsToBytes((bool[])value);
+            }
+            else
+            {
+                throw new NotSupportedException(typeof(TValue).Name);
+            }
+
+            if (value is ValueType)
+            {
+                Array.Reverse(contentBytes);
+            }
+            plc_m.ContentBytes = contentBytes;
+        }
+
+        /// <summary>
         /// 设置读取的长度，连带着会改变其他属性
         /// </summary>
         /// <typeparam name="TValue">数据类型</typeparam>

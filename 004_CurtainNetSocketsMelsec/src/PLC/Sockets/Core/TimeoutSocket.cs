@@ -31,7 +31,7 @@ namespace Curtain.Net.Sockets.PLC
                     stateInfo.SetTimeout();
                 }
                 RegisteredWaitHandle registeredWaitHandle = stateInfo.RegisteredWaitHandle;
-                registeredWaitHandle.Unregister(stateInfo.Result.AsyncWaitHandle);  // 不管超没超时，只要执行到这里，就释放比注册等待操作  
+                registeredWaitHandle?.Unregister(stateInfo.Result.AsyncWaitHandle);  // 不管超没超时，只要执行到这里，就释放比注册等待操作  
             }
         }
     }

@@ -345,6 +345,23 @@ namespace Curtain.Net.Sockets.PLC.Model.Siemens
         }
 
         /// <summary>
+        /// 设置写入的数据（ContentBytes，高字节在前）
+        /// </summary>
+        /// <typeparam name="TValue">值格式</typeparam>
+        /// <param name="plc_m">写入消息</param>
+        /// <param name="encoding">写入字符串时的编码</param>
+        private void SetWriteValueToSendData<TValue>(PLCMessage<TValue> plc_m, Encoding encoding)
+        {
+            SiemensS7_200SmartModel.SetWriteValueToSendData(plc_m, encoding);
+            if (plc_m.Value is string && encoding != Encoding.ASCII)
+            {
+                byte[] data = plc_m.ContentBytes;
+                Array.Resize(ref data, data.Length + data.Length % 2);
+                plc_m.ContentBytes = ConvertTool.ReverseBy2(data);
+            }
+        }
+
+        /// <summary>
         /// 根据值类型，设置读取的长度
         /// </summary>
         private int SetReadBytesLength<TValue>(PLCMessage<TValue> plc_m)

@@ -128,7 +128,7 @@ namespace Curtain.Net.Sockets.PLC.Model.Siemens
             //xx.xx
             else if (nums.Length == 2)
             {
-                if (rt.Storage == StorageType.D)
+                if (code[0] == 'D')
                 {
                     rt.Block = Convert.ToInt32(nums[0]);
                     rt.ByteAddress = Convert.ToInt32(nums[1]);

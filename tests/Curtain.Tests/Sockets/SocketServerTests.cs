@@ -1,0 +1,128 @@
+using System.Collections.Generic;
+using System.Net;
+using System.Threading;
+using System.Windows.Forms;
+using Curtain.Net.Sockets.PLC;
+using Curtain.Net.Sockets.PLC.Model;
+using Curtain.Net.Sockets.PLC.Model.Melsec;
+using Xunit;
+
+namespace Curtain.Tests.Sockets
+{
+    /// <summary>
+    /// 004's SocketServer with SimpleSocketServerModel (start/stop-character framing) on 127.0.0.1:15003-15005.
+    /// </summary>
+    public class SocketServerTests
+    {
+        private static SocketServer<SimpleSocketServerModel> NewServer()
+        {
+            var server = new SocketServer<SimpleSocketServerModel>(true);
+            server.ServerModel.FormatType = CommandFormatType.StartStopChar;
+            return server;
+        }
+
+        private static SocketClient<SimpleSocketClientModel> Connect(int port)
+        {
+            var client = new SocketClient<SimpleSocketClientModel>("127.0.0.1", port);
+            client.Connect();
+            return client;
+        }
+
+        [Fact]
+        public void SimpleClient_SendAndSendByResult_ServerAnswersWithReturnMessage()
+        {
+            var server = NewServer();
+            var received = new List<string>();
+            var got = new AutoResetEvent(false);
+            server.Received += (sender, rs) =>
+            {
+                received.Add(rs.Content);
+                if (rs.Content.StartsWith("?"))
+                {
+                    rs.ReturnMessage(rs.Content.Substring(1).ToUpper() + "!");
+                }
+                got.Set();
+            };
+            server.Start(15003, IPAddress.Loopback);
+            try
+            {
+                var client = new SocketClient<SimpleSocketClientModel>("127.0.0.1", 15003);
+                var sent = client.Send("PING");
+                Assert.True(got.WaitOne(5000));
+                var answer = client.SendByResult("?abc");
+                client.Close();
+
+                Assert.True(sent.Successed, sent.Message);
+                Assert.True(answer.Successed, answer.Message);
+                Assert.Equal("ABC!", answer.Data.Head);
+                Assert.Equal(new[] { "PING", "?abc" }, received);
+            }
+            finally
+            {
+                server.Stop();
+            }
+        }
+
+        [Fact]
+        public void Server_RaisesStartStopAndClientMessages()
+        {
+            var server = NewServer();
+            var events = new List<string>();
+            var ready = new ManualResetEvent(false);
+            server.ServerStarting += (s, e) => events.Add("Starting");
+            server.ServerStarted += (s, e) => events.Add("Started");
+            server.ServerStoping += (s, e) => events.Add("Stoping");
+            server.ServerStoped += (s, e) => events.Add("Stoped");
+            server.ServerMessage += (s, e) =>
+            {
+                lock (events) events.Add(e.Code);
+                if (e.Code == "CNS-T-001") ready.Set();
+            };
+
+            server.Start(15004, IPAddress.Loopback);
+            var client = Connect(15004);
+            Assert.True(ready.WaitOne(5000));
+            server.Stop();
+            client.Close();
+
+            Assert.Equal(new[] { "Starting", "Started", "CNS-T-000", "CNS-T-001", "Stoping", "Stoped" }, events);
+            Assert.False(server.Started);
+        }
+
+        [Fact]
+        public void OwnerForm_ServerMessagesRunOnTheFormThread()
+        {
+            Form form = null;
+            int formThread = 0, eventThread = 0;
+            var shown = new ManualResetEvent(false);
+            var got = new ManualResetEvent(false);
+            var ui = new Thread(() =>
+            {
+                form = new Form();
+                form.Shown += (s, e) => shown.Set();
+                formThread = Thread.CurrentThread.ManagedThreadId;
+                Application.Run(form);
+            });
+            ui.SetApartmentState(ApartmentState.STA);
+            ui.Start();
+            Assert.True(shown.WaitOne(10000));
+
+            var server = NewServer();
+            server.OwnerForm = form;
+            server.ServerMessage += (s, e) =>
+            {
+                eventThread = Thread.CurrentThread.ManagedThreadId;
+                got.Set();
+            };
+            server.Start(15005, IPAddress.Loopback);
+            var client = Connect(15005);
+            Assert.True(got.WaitOne(5000));
+            server.Stop();
+            client.Close();
+            form.Invoke(new MethodInvoker(form.Close));
+            ui.Join(5000);
+
+            Assert.Equal(formThread, eventThread);
+        }
+    }
+}
