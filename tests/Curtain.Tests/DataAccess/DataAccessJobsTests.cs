@@ -9,6 +9,8 @@ namespace Curtain.Tests.DataAccess
     /// <summary>
     /// The jobs of Curtain.DataAccess on PostgreSQL, MariaDB and SQLite (all on t002_item, so one class).
     /// </summary>
+    /// <remarks>DataAccess.AddConnectionParameter writes a process-wide dictionary: with the defaults' collection.</remarks>
+    [Collection("Curtain.DataAccess defaults")]
     public class DataAccessJobsTests
     {
         public class Item

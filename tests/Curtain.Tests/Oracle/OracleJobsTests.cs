@@ -14,6 +14,8 @@ namespace Curtain.Tests.Oracle
     /// The jobs of Curtain.DataAccess's Oracle provider, through the Oracle.ManagedDataAccess stand-in on PostgreSQL
     /// with the Oracle built-ins of stubs/Oracle.ManagedDataAccess/builtins.sql (all on table t002o_item, so one class).
     /// </summary>
+    /// <remarks>DataAccess.AddConnectionParameter writes a process-wide dictionary: with the defaults' collection.</remarks>
+    [Collection("Curtain.DataAccess defaults")]
     public class OracleJobsTests
     {
         /// <summary>server, port, service name (the PostgreSQL database), user, password</summary>

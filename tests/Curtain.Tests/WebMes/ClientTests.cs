@@ -105,7 +105,8 @@ namespace Curtain.Tests.WebMes
             Assert.Equal("PATCH", (string)echo["method"]);
             Assert.Equal("Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes("user:密码")), (string)echo["auth"]);
             // 服务端无应答时返回异常信息而不抛出
-            Assert.False(string.IsNullOrEmpty(JsonClient.PostData2("http://127.0.0.1:1/", "{}", "POST", "u:p")));
+            string dead = "http://127.0.0.1:1/";
+            Assert.Equal(Assert.ThrowsAny<System.Net.WebException>(() => JsonClient.Post(dead, "{}")).Message, JsonClient.PostData2(dead, "{}", "POST", "u:p"));
         }
 
         [Fact]

@@ -99,7 +99,7 @@ namespace Curtain.Tests.WebMes
             Assert.Equal(new[] { "userId", "count" }, session.Columns.Cast<DataColumn>().Select(c => c.ColumnName));
             Assert.Equal(new object[] { "t005_1", "3" }, session.Rows.Cast<DataRow>().Single().ItemArray);
             mes.SessionClear();
-            Assert.Equal(0, context.Session.Count);
+            Assert.Empty(context.Session);
             Assert.Equal(0, mes.SessionGet().Rows.Count);
         }
 
