@@ -40,15 +40,15 @@ namespace Curtain.Tests.Framework
         }
 
         [Theory]
-        [InlineData("Curtain", null, 1)]
-        [InlineData("Curtain", 5, 5)]
-        [InlineData(LongText, 1, 10)] // 99 bytes, too big for version 1: encoded at the version it needs
-        public void QRCodeEncodeGivesMatrixOfItsVersion(string text, int? version, int expectedVersion)
+        [InlineData("Curtain", null, 1, 21)]
+        [InlineData("Curtain", 5, 5, 37)]
+        [InlineData(LongText, 1, 10, 57)] // 99 bytes, too big for version 1: encoded at the version it needs
+        public void QRCodeEncodeGivesMatrixOfItsVersion(string text, int? version, int expectedVersion, int expectedSize)
         {
             QRCodeData data = QRCodeHelper.Encode(text, new QRCodeEncodingOptions { Version = version });
 
             Assert.Equal(expectedVersion, data.Version);
-            Assert.Equal(QRCodeHelper.VersionToPixel(expectedVersion), data.Size);
+            Assert.Equal(expectedSize, data.Size);
             Assert.Equal(text, data.Text);
             Assert.True(data[0, 0] && data[6, 6] && !data[7, 7]); // finder pattern corner
         }
