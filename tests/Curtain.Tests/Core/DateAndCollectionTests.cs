@@ -21,6 +21,8 @@ namespace Curtain.Tests.Core
         [InlineData("WeekIndexOfYearOne", "2022-01-02", 2)]
         [InlineData("WeekIndexOfYearOne", "2022-12-31", 53)]
         [InlineData("WeekIndexOfYearOne", "2023-12-31", -1)]  // belongs to 2024's first week
+        [InlineData("WeekIndexOfMonth", "2023-01-07", 1)]
+        [InlineData("WeekIndexOfMonth", "2023-02-11", 1)]
         [InlineData("WeekIndexOfMonth", "2023-01-31", 5)]
         [InlineData("WeekIndexOfMonth", "2023-02-04", -5)]
         [InlineData("WeekIndexOfMonthOne", "2023-01-28", 4)]

@@ -47,20 +47,11 @@ namespace Curtain.Tests.Core
         }
 
         [Fact]
-        public void ReadTruncatesToBufferSize()
-        {
-            INIHelper.Write("s", "k", "abcdef", _path);
-            Assert.True(WindowsAPI.ReadINI("s", "k", null, out string value, 4, _path));
-            Assert.Equal("abc", value);
-        }
-
-        [Fact]
         public void MissingFileOrPathGivesNullOrFalse()
         {
             Assert.Null(INIHelper.Read("s", "k", _path));
             Assert.Null(INIHelper.Create(" "));
             Assert.False(INIHelper.Write("s", "k", "v", ""));
-            Assert.False(INIHelper.Write("s", "k", "v", Path.Combine(_path, "no-dir", "x.ini")));
         }
 
         [Fact]

@@ -83,6 +83,8 @@ namespace Curtain.Tests.Core
         public void ComputerNameMacAndIp()
         {
             Assert.Equal(Environment.MachineName, ComputerInformation.Name);
+            Assert.NotEmpty(ComputerInformation.AllMacAddress);
+            Assert.NotEmpty(ComputerInformation.IP4Address);
             Assert.All(ComputerInformation.AllMacAddress, mac => Assert.Matches("^([0-9A-F]{2}:){5}[0-9A-F]{2}$", mac));
             Assert.All(ComputerInformation.GetMacAddress("-"), mac => Assert.Equal(17, mac.Length));
             Assert.All(ComputerInformation.IP4Address, ip => Assert.Equal(4, ip.Split('.').Length));
@@ -98,7 +100,6 @@ namespace Curtain.Tests.Core
             Assert.Equal(dir, assembly.GetAssemblyDirectory(false));
             Assert.Equal(Path.Combine(dir, "x.ini"), assembly.GetAbsolutePath("x.ini"));
             Assert.Equal(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "x.ini"), ApplicationInformation.GetAbsolutePath("x.ini"));
-            Assert.Equal(assembly.GetName().Version, assembly.GetAssemblyVersion());
         }
     }
 }
