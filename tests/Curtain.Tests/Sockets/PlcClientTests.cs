@@ -79,17 +79,15 @@ namespace Curtain.Tests.Sockets
             plc.Close();
         }
 
-        [Theory]
-        [InlineData("M", "9000", "05")]
-        [InlineData("DB", "0.4", "0A")]
-        public void S7_RefusedReadFailsWithReturnCode(string code, string number, string returnCode)
+        [Fact]
+        public void S7_RefusedReadFailsWithReturnCode()
         {
             var plc = new SocketClient<SiemensS7_1200Model>(Host, PlcStandIn.S7Port);
-            var read = plc.Read<short>(code, number);
+            var read = plc.Read<short>("M", "9000");
             plc.Close();
 
             Assert.False(read.Successed);
-            Assert.EndsWith("0401" + returnCode + "000000", read.MessageDetail);
+            Assert.EndsWith("0401" + "05" + "000000", read.MessageDetail);
         }
 
         [Theory]

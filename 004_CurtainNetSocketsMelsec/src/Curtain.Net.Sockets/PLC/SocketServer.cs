@@ -714,7 +714,7 @@ namespace Curtain.Net.Sockets.PLC
             this.Close();
             Socket = null;
 
-            foreach (var row in clients.Values)
+            foreach (var row in new List<ClientSession>(clients.Values))
             {
                 row.Socket?.Close();
                 row.Clear();
