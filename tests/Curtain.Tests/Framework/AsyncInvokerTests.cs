@@ -1,6 +1,5 @@
 using System;
 using System.Threading;
-using System.Threading.Tasks;
 using Curtain.Framework.Framework.Async;
 using Xunit;
 
@@ -53,7 +52,10 @@ namespace Curtain.Tests.Framework
             first.Invoke();
             second.Invoke(2);
 
-            Assert.True(Task.Run(() => first.CancelInvoke() && second.CancelInvoke()).Wait(3000));
+            bool cancelled = false;
+            var canceller = new Thread(() => cancelled = first.CancelInvoke() && second.CancelInvoke());
+            canceller.Start();
+            Assert.True(canceller.Join(3000) && cancelled);
             Assert.True(first.Cancel && second.Cancel);
             Assert.False(first.IsDoing || second.IsDoing);
 

@@ -76,16 +76,18 @@ namespace Curtain.Tests.Sockets
             server.ServerMessage += (s, e) =>
             {
                 lock (events) events.Add(e.Code);
-                if (e.Code == "CNS-T-001") ready.Set();
+                if (e.Code == "CNS-T-001" || e.Code == "CNS-T-003") ready.Set();
             };
 
             server.Start(15004, IPAddress.Loopback);
             var client = Connect(15004);
             Assert.True(ready.WaitOne(5000));
+            ready.Reset();
+            client.Close(); // the server reports the client down before it stops
+            Assert.True(ready.WaitOne(5000));
             server.Stop();
-            client.Close();
 
-            Assert.Equal(new[] { "Starting", "Started", "CNS-T-000", "CNS-T-001", "Stoping", "Stoped" }, events);
+            Assert.Equal(new[] { "Starting", "Started", "CNS-T-000", "CNS-T-001", "CNS-T-003", "Stoping", "Stoped" }, events);
             Assert.False(server.Started);
         }
 
