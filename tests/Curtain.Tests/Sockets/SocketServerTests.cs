@@ -43,6 +43,8 @@ namespace Curtain.Tests.Sockets
                 }
                 got.Set();
             };
+            var down = new ManualResetEvent(false);
+            server.ServerMessage += (s, e) => { if (e.Code == "CNS-T-003") down.Set(); };
             server.Start(15003, IPAddress.Loopback);
             try
             {
@@ -51,6 +53,7 @@ namespace Curtain.Tests.Sockets
                 Assert.True(got.WaitOne(5000));
                 var answer = client.SendByResult("?abc");
                 client.Close();
+                Assert.True(down.WaitOne(5000)); // the server has let the client go before it stops
 
                 Assert.True(sent.Successed, sent.Message);
                 Assert.True(answer.Successed, answer.Message);
