@@ -132,8 +132,6 @@ namespace Curtain.Helpers
             DateTime firstDateInYear = new DateTime(year, 1, 1);                                                        //当年的第一天
             int days = (DateTime.IsLeapYear(year) ? 366 : 365) + DayIndexInWeek(firstDateInYear) - 1;                   //当年的 天数 加上 第一天之前的固定时间
             int result = days / 7;
-            DateTime nextYear = new DateTime(year + 1, 1, 1);                                                           //下一年的第一天
-            if (nextYear.DayOfWeek == WeekBegin) return result;                                                         //如果第一天就是 周开始日，则直接返回
             return result;
         }
 
@@ -182,8 +180,6 @@ namespace Curtain.Helpers
             DateTime firstDateMonth = new DateTime(year, month, 1);                                                             //当月第一天
             int days = DateTime.DaysInMonth(year, month) + DayIndexInWeek(firstDateMonth) - 1;                                   //当月的 天数 加上 第一天之前的固定时间
             int result = days / 7;
-            DateTime nextMonth = new DateTime(year, month, 1).AddMonths(1);                                                     //下一月的第一天
-            if (nextMonth.DayOfWeek == WeekBegin) return result;                                                                //如果第一天就是 周开始日，则直接返回
             return result;
         }
         #endregion
