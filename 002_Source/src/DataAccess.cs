@@ -357,9 +357,9 @@ namespace Curtain.DataAccess
                     return new MySql(connectionParameters[0], connectionParameters[1], connectionParameters[2], connectionParameters[3], connectionParameters[4]);
 
                 case DataBaseType.SQLite: // SQLite
-                    if (connectionParameters.Length != 2)
+                    if (connectionParameters.Length > 2)
                         throw new ArgumentNullException("connectionParameters");
-                    return new SQLite(connectionParameters[0], connectionParameters[1]);
+                    return new SQLite(connectionParameters[0], connectionParameters.Length == 2 ? connectionParameters[1] : null);
 
                 default:
                     throw new NotSupportedException(databaseType.ToString());
@@ -407,10 +407,10 @@ namespace Curtain.DataAccess
                     return string.Format(MySql.ConnectionFormatString, connectionParams[0], connectionParams[1], connectionParams[2], connectionParams[3], connectionParams[4]);
 
                 case DataBaseType.SQLite:
-                    if (connectionParams == null || connectionParams.Length != 2)
+                    if (connectionParams == null || connectionParams.Length == 0 || connectionParams.Length > 2)
                         throw new ArgumentNullException("connectionParams");
 
-                    return new SQLite(connectionParams[0], connectionParams[1]).ConnectionString;
+                    return new SQLite(connectionParams[0], connectionParams.Length == 2 ? connectionParams[1] : null).ConnectionString;
 
                 default:
                     throw new NotSupportedException();

@@ -35,8 +35,8 @@ namespace Curtain.Framework.Framework.Async
 
         public IAsyncResult Invoke()
         {
-            Result = Method.BeginInvoke(CallBack, null);
             IsDoing = true;
+            Result = Method.BeginInvoke(CallBack, null);
             return Result;
         }
 
@@ -117,8 +117,8 @@ namespace Curtain.Framework.Framework.Async
 
         public IAsyncResult Invoke(K arg)
         {
-            Result = Method.BeginInvoke(arg, CallBack, null);
             IsDoing = true;
+            Result = Method.BeginInvoke(arg, CallBack, null);
             return Result;
         }
 

@@ -223,7 +223,7 @@ namespace SevenZip
         /// <summary>Runs 7z with the given arguments (null ones left out) and returns its standard output.</summary>
         internal static string Run(string workingDirectory, params string[] arguments)
         {
-            var info = new ProcessStartInfo("7z", string.Join(" ", arguments.Where(a => a != null).Select(a => "\"" + a.Replace("\"", "\\\"") + "\"")))
+            var info = new ProcessStartInfo("7z", string.Join(" ", arguments.Where(a => a != null).Select(a => "\"" + a.Replace("\\", "\\\\").Replace("\"", "\\\"") + "\"")))
             {
                 WorkingDirectory = workingDirectory,
                 UseShellExecute = false,

@@ -48,7 +48,7 @@ namespace Curtain.Helpers
             foreach (DayOfWeek week in weeks)
             {
                 result += (days - (int)week - 1) / 7;
-                if (begin <= week) result += 1;
+                if (begin <= week && (int)week < days) result += 1;
             }
             return result;
         }

@@ -51,6 +51,7 @@ namespace Curtain.Tests.Core
             Assert.Equal(9, DateTimeHelper.DayOfWeeksInMonth(2023, 1, DayOfWeek.Monday, DayOfWeek.Saturday));
             Assert.Equal(2, DateTimeHelper.DayOfWeeksInDays(new DateTime(2023, 1, 3), new DateTime(2023, 1, 12), DayOfWeek.Thursday));
             Assert.Equal(-1, DateTimeHelper.DayOfWeeksInDays(DateTime.Today, 0));
+            Assert.Equal(0, DateTimeHelper.DayOfWeeksInDays(new DateTime(2024, 1, 1), 1, DayOfWeek.Saturday)); // a Monday alone
             Assert.True(DateTimeHelper.InOneWeek(new DateTime(2023, 1, 1), new DateTime(2023, 1, 7)));
             Assert.False(DateTimeHelper.InOneWeek(new DateTime(2023, 1, 7), new DateTime(2023, 1, 8)));
             Assert.Equal(7, DateTimeHelper.DayIndexInWeek(new DateTime(2023, 1, 7)));

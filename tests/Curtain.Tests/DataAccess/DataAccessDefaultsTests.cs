@@ -17,6 +17,7 @@ namespace Curtain.Tests.DataAccess
         [InlineData(DataBaseType.SQLite, false)]
         [InlineData(DataBaseType.PostgreSQL, true)]
         [InlineData(DataBaseType.MySql, true)]
+        [InlineData(DataBaseType.SQLite, true)] // no password: the file alone
         public void Create_FromProcessDefaults(DataBaseType type, bool byParts)
         {
             DataBaseType oldType = DA.DefaultDataBaseType;

@@ -82,6 +82,9 @@ namespace Curtain.Tests.DataAccess
                     Assert.Equal("bolt", reader.GetString(0));
                 }
                 Assert.Equal(1, da.ExecuteScalar<int>("select count(*) from t002_item where name = @NAME@", new CDAParameter("NAME", "bolt")));
+                // SQL NULL, as no value at all
+                Assert.Null(da.ExecuteScalar<int?>("select max(qty) from t002_item where qty > @QTY@", qty));
+                Assert.Null(da.ExecuteScalar<string>("select max(name) from t002_item where qty > @QTY@", qty));
             }
         }
 

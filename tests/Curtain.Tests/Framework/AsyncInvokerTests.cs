@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading;
 using Curtain.Framework.Framework.Async;
 using Xunit;
@@ -23,6 +24,13 @@ namespace Curtain.Tests.Framework
             Assert.True(called.Wait(5000));
             Assert.Equal(42, result);
             Assert.True(SpinWait.SpinUntil(() => !invoker.IsDoing, 5000));
+
+            // 2000 quick methods each, many ending before their Invoke returns: IsDoing still ends false
+            var quick = Enumerable.Range(0, 2000).Select(i => new AsyncInvoker<int>("q", () => i, r => { })).ToList();
+            var quickWithArg = Enumerable.Range(0, 2000).Select(i => new AsyncInvoker<int, int>("q", k => k, r => { })).ToList();
+            quick.ForEach(q => q.Invoke());
+            quickWithArg.ForEach(q => q.Invoke(1));
+            Assert.True(SpinWait.SpinUntil(() => quick.All(q => !q.IsDoing) && quickWithArg.All(q => !q.IsDoing), 5000));
         }
 
         [Theory]

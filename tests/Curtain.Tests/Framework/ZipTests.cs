@@ -74,6 +74,11 @@ namespace Curtain.Tests.Framework
             Assert.Equal("file content", Read("outA/a.txt"));
             Assert.Equal(Listing(tree), Listing(Path.Combine(_root, "outT/tree")));
             Assert.True(Directory.Exists(Path.Combine(_root, "outT/tree/empty")));
+            // the folder entries' local and central headers agree, as 7z and unzip require
+            using (var zipFile = new ICSharpCode.SharpZipLib.Zip.ZipFile(Path.Combine(_root, "tree.zip")) { Password = password })
+            {
+                Assert.True(zipFile.TestArchive(true));
+            }
         }
 
         [Theory]
@@ -101,7 +106,7 @@ namespace Curtain.Tests.Framework
         }
 
         [Theory]
-        [InlineData(SevenZipType.SevenZip, "7z", "secret")]
+        [InlineData(SevenZipType.SevenZip, "7z", @"se\\cret\")] // backslashes, one at the end
         [InlineData(SevenZipType.Zip, "zip", "secret")]
         [InlineData(SevenZipType.GZip, "gz", null)]
         [InlineData(SevenZipType.BZip2, "bz2", null)]

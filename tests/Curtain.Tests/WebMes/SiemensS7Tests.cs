@@ -17,6 +17,8 @@ namespace Curtain.Tests.WebMes
         [Fact]
         public void OpenWriteReadClose()
         {
+            // the port given, not always 102: nothing listens on port 1
+            Assert.Throws<System.Net.Sockets.SocketException>(() => SiemensS7.Open("127.0.0.1", 1));
             SiemensS7.Open("127.0.0.1", 102);
             try
             {

@@ -603,7 +603,7 @@ namespace Curtain.DataAccess
         public virtual T ExecuteScalar<T>(string commandText, CommandType commandType, params CDAParameter[] parameters)
         {
             object value = ExecuteScalar(commandText, commandType, parameters);
-            if (value == null)
+            if (value == null || value is DBNull)
             {
                 return default(T);
             }

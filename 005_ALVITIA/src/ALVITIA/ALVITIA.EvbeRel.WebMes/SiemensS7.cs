@@ -21,7 +21,7 @@ namespace ALVITIA.EvbeRel.WebMes
         public static SocketClient<SiemensS7_1200Model> Open(string ip, int port)
         {
             PLC = new SocketClient<SiemensS7_1200Model>();
-            PLC.Connect(ip, 102);
+            PLC.Connect(ip, port);
 
             return PLC;
         }

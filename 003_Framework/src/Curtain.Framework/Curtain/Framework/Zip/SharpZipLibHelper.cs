@@ -212,8 +212,8 @@ namespace Curtain.Framework.Zip
             string[] filenames = Directory.GetFileSystemEntries(tozipDirectory);
             var p = parentPath;
             var d = new ZipEntry(p + Path.DirectorySeparatorChar.ToString());
-            zipStream.PutNextEntry(d);
             d.IsCrypted = false;
+            zipStream.PutNextEntry(d);
             foreach (string file in filenames)
             {
                 if (Directory.Exists(file))
