@@ -212,7 +212,6 @@ namespace Curtain.Framework.Zip
             string[] filenames = Directory.GetFileSystemEntries(tozipDirectory);
             var p = parentPath;
             var d = new ZipEntry(p + Path.DirectorySeparatorChar.ToString());
-            d.IsCrypted = false;
             zipStream.PutNextEntry(d);
             foreach (string file in filenames)
             {
