@@ -19,6 +19,7 @@ namespace Curtain.Log
         private const string DefaultLoggerName = "delog";
 
         private static Dictionary<string, Logger> Loggers = null;
+        private static readonly object LoggersLock = new object();
         private static string _defaultLogDirectory = null;
         private static Logger _defaultLogger = null;
         private static int _defaultFileExistDays = 60;
@@ -239,24 +240,26 @@ namespace Curtain.Log
                 return DefaultLogger;
             } else {
                 Logger loger;
-                if (Loggers == null) {
-                    Loggers = new Dictionary<string, Logger>();
-                    loger = new Logger { Name = logger, FilePrefix = logger };
-                    if (logInfo != null) {
-                        SetLogInfo(loger, logInfo);
+                lock (LoggersLock) {
+                    if (Loggers == null) {
+                        Loggers = new Dictionary<string, Logger>();
+                        loger = new Logger { Name = logger, FilePrefix = logger };
+                        if (logInfo != null) {
+                            SetLogInfo(loger, logInfo);
+                        }
+                        Loggers.Add(logger, loger);
+                    } else if (Loggers.ContainsKey(logger)) {
+                        loger = Loggers[logger];
+                        if (logInfo != null & allwaysInfo) {
+                            SetLogInfo(loger, logInfo);
+                        }
+                    } else {
+                        loger = new Logger { Name = logger, FilePrefix = logger };
+                        if (logInfo != null) {
+                            SetLogInfo(loger, logInfo);
+                        }
+                        Loggers.Add(logger, loger);
                     }
-                    Loggers.Add(logger, loger);
-                } else if (Loggers.ContainsKey(logger)) {
-                    loger = Loggers[logger];
-                    if (logInfo != null & allwaysInfo) {
-                        SetLogInfo(loger, logInfo);
-                    }
-                } else {
-                    loger = new Logger { Name = logger, FilePrefix = logger };
-                    if (logInfo != null) {
-                        SetLogInfo(loger, logInfo);
-                    }
-                    Loggers.Add(logger, loger);
                 }
                 return loger;
             }
@@ -420,10 +423,12 @@ namespace Curtain.Log
             if (loggerName == DefaultLoggerName) {
                 return true;
             }
-            if (Loggers == null || string.IsNullOrWhiteSpace(loggerName)) {
-                return false;
+            lock (LoggersLock) {
+                if (Loggers == null || string.IsNullOrWhiteSpace(loggerName)) {
+                    return false;
+                }
+                return Loggers.ContainsKey(loggerName);
             }
-            return Loggers.ContainsKey(loggerName);
         }
         /// <summary>
         /// 根据日志记录器名称获取记录器对象
@@ -435,10 +440,12 @@ namespace Curtain.Log
             if (loggerName == DefaultLoggerName) {
                 return DefaultLogger;
             }
-            if (Exists(loggerName)) {
-                return Loggers[loggerName];
-            } else {
-                return null;
+            lock (LoggersLock) {
+                if (Exists(loggerName)) {
+                    return Loggers[loggerName];
+                } else {
+                    return null;
+                }
             }
         }
         /// <summary>
@@ -750,8 +757,10 @@ namespace Curtain.Log
         public void Dispose()
         {
             if (Name != DefaultLoggerName) {
-                if (Loggers?.ContainsKey(Name) == true) {
-                    Loggers.Remove(Name);
+                lock (LoggersLock) {
+                    if (Loggers?.ContainsKey(Name) == true) {
+                        Loggers.Remove(Name);
+                    }
                 }
             }
         }

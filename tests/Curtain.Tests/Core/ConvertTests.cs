@@ -49,6 +49,18 @@ namespace Curtain.Tests.Core
             Assert.Null(ConvertHelper.ToBase64(new byte[0]));
             using (var stream = new MemoryStream(new byte[] { 1, 2, 3 }))
                 Assert.Equal(new byte[] { 1, 2, 3 }, ConvertHelper.ToBytes(stream));
+            // the whole stream, from anywhere in it and however little each Read gives
+            using (var stream = new ShortReads(new byte[] { 1, 2, 3, 4, 5 }) { Position = 5 })
+            {
+                Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, ConvertHelper.ToBytes(stream));
+                Assert.Equal(0, stream.Position);
+            }
+        }
+
+        private class ShortReads : MemoryStream
+        {
+            public ShortReads(byte[] data) : base(data) { }
+            public override int Read(byte[] buffer, int offset, int count) => base.Read(buffer, offset, Math.Min(count, 2));
         }
 
         [Theory]

@@ -1,6 +1,7 @@
 using System;
 using Curtain.Collections;
 using Curtain.Helpers;
+using Curtain.Systems.Serialization;
 using Xunit;
 
 namespace Curtain.Tests.Core
@@ -79,6 +80,9 @@ namespace Curtain.Tests.Core
             Assert.True(attributes.TryGetValue("s", out int wrongType));
             Assert.Equal(0, wrongType);
             Assert.False(attributes.TryGetValue("none", out string _));
+
+            attributes["null"] = null;
+            Assert.Equal("{[{n:5},{s:text},{null:}]}", attributes.ToString());
         }
 
         [Fact]
@@ -102,6 +106,10 @@ namespace Curtain.Tests.Core
             Assert.False(settings.ContainsKey("db", "port"));
             Assert.True(settings.Remove("app"));
             Assert.False(settings.ContainsSection("app"));
+
+            // KeyValues (and Attributes, Settings built on it) through the formatter and back
+            Assert.Equal("localhost", BinaryFormatter.Deserialize<Settings>(BinaryFormatter.SerializeString(settings)).GetStringValue("db", "host"));
+            Assert.Equal("text", BinaryFormatter.Deserialize<Attributes>(BinaryFormatter.SerializeString(new Attributes { ["s"] = "text" })).GetValue<string>("s"));
         }
     }
 }

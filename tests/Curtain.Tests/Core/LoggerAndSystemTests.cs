@@ -58,6 +58,27 @@ namespace Curtain.Tests.Core
             Assert.Contains("] tracked", text);
             logger.Dispose();
             Assert.False(Logger.Exists("coreOne"));
+
+            // new named loggers from several threads at once: each one is kept, once
+            var names = Enumerable.Range(0, 16000).Select(i => "coreMany" + i).ToArray();
+            Action<Action<string>> atOnce = work =>
+            {
+                Exception error = null;
+                var start = new Barrier(8);
+                var threads = Enumerable.Range(0, 8).Select(t => new Thread(() =>
+                {
+                    start.SignalAndWait();
+                    try { for (int i = t; i < names.Length; i += 8) work(names[i]); }
+                    catch (Exception ex) { error = ex; }
+                })).ToList();
+                threads.ForEach(thread => thread.Start());
+                threads.ForEach(thread => thread.Join());
+                Assert.Null(error);
+            };
+            atOnce(name => Logger.CreateLogger(name));
+            Assert.All(names, name => Assert.Same(Logger.GetLogger(name), Logger.CreateLogger(name)));
+            atOnce(Logger.Dispose);
+            Assert.DoesNotContain(names, Logger.Exists);
         }
 
         [Fact]

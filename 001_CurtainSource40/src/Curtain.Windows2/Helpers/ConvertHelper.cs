@@ -86,7 +86,9 @@ namespace Curtain.Helpers
                 return null;
             }
             byte[] result = new byte[stream.Length];
-            stream.Read(result, 0, result.Length);
+            stream.Seek(0, SeekOrigin.Begin);
+            // Read可能一次读不满
+            for (int offset = 0, count; offset < result.Length && (count = stream.Read(result, offset, result.Length - offset)) > 0; offset += count) { }
             stream.Seek(0, SeekOrigin.Begin);
             return result;
         }

@@ -1,10 +1,18 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace Curtain.Collections
 {
     [Serializable]
     public class Attributes : KeyValues<string, object>
     {
+        public Attributes() { }
+
+        /// <summary>
+        /// 反序列化。
+        /// </summary>
+        protected Attributes(SerializationInfo info, StreamingContext context) : base(info, context) { }
+
         #region 方法
         #region GetValue
         /// <summary>

@@ -2,12 +2,20 @@ using System;
 using System.Collections;
 using System.Text;
 using System.Collections.Generic;
+using System.Runtime.Serialization;
 
 namespace Curtain.Collections
 {
     [Serializable]
     public class KeyValues<TKey, TValue> : Dictionary<TKey, TValue>
     {
+        public KeyValues() { }
+
+        /// <summary>
+        /// 反序列化。
+        /// </summary>
+        protected KeyValues(SerializationInfo info, StreamingContext context) : base(info, context) { }
+
         public new TValue this[TKey key]
         {
             get
@@ -117,7 +125,7 @@ namespace Curtain.Collections
             {
                 if (i++ > 0) builder.Append(",");
                 KeyValuePair<TKey, TValue> item = (KeyValuePair<TKey, TValue>)enumerator.Current;
-                builder.Append("{" + item.Key.ToString() + ":" + item.Value.ToString() + "}");
+                builder.Append("{" + item.Key.ToString() + ":" + item.Value?.ToString() + "}");
             }
             builder.Append("]}");
             return builder.ToString();
