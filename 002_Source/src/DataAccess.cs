@@ -1,6 +1,7 @@
 using System;
 using System.Data;
 using System.Text;
+using System.Text.RegularExpressions;
 
 using Curtain.DataAccess.Core;
 
@@ -435,7 +436,7 @@ namespace Curtain.DataAccess
             selectSql = selectSql.ToLower();
             StringBuilder sbFieldSql = new StringBuilder("(");
 
-            int count = selectSql.IndexOf(" from ");
+            int count = Regex.Replace(selectSql, @"\s", " ").IndexOf(" from "); // from 可在新行开始
 
             var ss = selectSql.Substring(0, count).Replace("select", "").Replace("\r\n", "").Replace("\n", "").Split(',');
             foreach (string s in ss)

@@ -42,7 +42,7 @@ namespace Curtain.DataAccess
                 filePath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, filePath);
             }
             Encoding encode = Encoding.UTF8;
-            return WritePrivateProfileString(section, key, encode.GetBytes(value), filePath) > 0;
+            return WritePrivateProfileString(section, key, encode.GetBytes(value + "\0"), filePath) > 0;
         }
 
         /// <summary>

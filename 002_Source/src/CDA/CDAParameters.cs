@@ -51,7 +51,7 @@ namespace Curtain.DataAccess
         /// <param name="dbColumnName">数据库的列名</param>
         /// <param name="expression">表达式</param>
         /// <param name="whereType">Where语句的类型</param>
-        public void Add(string dbColumnName, string expression, WhereType whereType = WhereType.None)
+        public void Add(string dbColumnName, string expression, WhereType whereType)
         {
             Add(new CDASqlStrParameter(dbColumnName, expression, whereType));
         }

@@ -434,6 +434,11 @@ namespace Curtain.DataAccess
                 {
                     sql += " order by " + orderby;
                 }
+                else
+                {
+                    // offset/fetch 须有排序
+                    sql += " order by (select null)";
+                }
             }
             else
             {
@@ -448,7 +453,7 @@ namespace Curtain.DataAccess
 
                 if (string.IsNullOrWhiteSpace(orderby))
                 {
-                    sql = string.Format("select top {0} row_number() over() as rowno, {1}", begin + size, sql);
+                    sql = string.Format("select top {0} row_number() over(order by (select null)) as rowno, {1}", begin + size, sql);
                 }
                 else
                 {

@@ -1,3 +1,4 @@
+using System.Data;
 using Curtain.DataAccess;
 using Xunit;
 using DA = Curtain.DataAccess.DataAccess;
@@ -32,6 +33,7 @@ namespace Curtain.Tests.DataAccess
 
                 using (DA da = DA.Create())
                 {
+                    Assert.Equal(ConnectionState.Closed, da.ConnState); // not opened before the first command
                     Assert.Equal(type, da.DataBaseType);
                     Assert.Equal(7, da.ExecuteScalar<int>("select 3 + 4"));
                 }

@@ -147,7 +147,7 @@ namespace Curtain.Tests.DataAccess
             {
                 Assert.Equal(1, da.Insert("t002_item", CDASqlStrParameter.ForInsert("name", "bolt"), CDASqlStrParameter.ForInsert("qty", 3)));
                 Assert.Equal(1, da.Update("t002_item", CDASqlStrParameter.ForUpdate("qty", 4), CDASqlStrParameter.ForUpdateWhere("name", "bolt")));
-                Assert.Equal(1, da.InsertSelect("t002_item", "SELECT Name, Qty * @TIMES@ AS qty FROM t002_item WHERE Name = @NAME@",
+                Assert.Equal(1, da.InsertSelect("t002_item", "SELECT Name, Qty * @TIMES@ AS qty\nFROM t002_item WHERE Name = @NAME@",
                     new CDASqlStrParameter("TIMES", 10), new CDASqlStrParameter("NAME", "bolt")));
                 Assert.Equal(new[] { 4, 40 }, Quantities(da));
             }

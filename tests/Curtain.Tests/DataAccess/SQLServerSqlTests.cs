@@ -20,15 +20,18 @@ namespace Curtain.Tests.DataAccess
         }
 
         [Theory]
-        [InlineData(SQLServerVersion.v2012, "select a, b from t where a > 1 order by a offset 10 rows fetch next 5 rows only")]
-        [InlineData(SQLServerVersion.v2008, "select top 5 t_source.* from (select top 15 row_number() over(order by a) as rowno, a, b from t where a > 1 order by a) t_source where rowno > 10")]
-        public void PagingSql_ByVersion(SQLServerVersion version, string expected)
+        [InlineData(SQLServerVersion.v2012, "a", "select a, b from t where a > 1 order by a offset 10 rows fetch next 5 rows only")]
+        [InlineData(SQLServerVersion.v2008, "a", "select top 5 t_source.* from (select top 15 row_number() over(order by a) as rowno, a, b from t where a > 1 order by a) t_source where rowno > 10")]
+        // no order given: SQL Server still needs one for offset/fetch and row_number()
+        [InlineData(SQLServerVersion.v2012, "", "select a, b from t where a > 1 order by (select null) offset 10 rows fetch next 5 rows only")]
+        [InlineData(SQLServerVersion.v2008, "", "select top 5 t_source.* from (select top 15 row_number() over(order by (select null)) as rowno, a, b from t where a > 1) t_source where rowno > 10")]
+        public void PagingSql_ByVersion(SQLServerVersion version, string orderby, string expected)
         {
             SQLServerVersion old = SQLServer.Version;
             try
             {
                 SQLServer.Version = version;
-                Assert.Equal(expected, new SQLServer().GetSelectPageBeginSql(10, 5, "a, b", "t", "a > 1", "a"));
+                Assert.Equal(expected, new SQLServer().GetSelectPageBeginSql(10, 5, "a, b", "t", "a > 1", orderby));
             }
             finally
             {

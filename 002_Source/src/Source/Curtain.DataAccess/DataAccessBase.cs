@@ -40,7 +40,7 @@ namespace Curtain.DataAccess
         /// 数据库连接状态
         /// </summary>
         public ConnectionState ConnState {
-            get { return this._connection.State; }
+            get { return this._connection?.State ?? ConnectionState.Closed; }
         }
 
         /// <summary>
