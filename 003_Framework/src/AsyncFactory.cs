@@ -10,32 +10,38 @@ namespace Curtain.Framework.Framework.Async
         public static IAsyncInvoker Invoke<T>(Func<T> method, Action<T> callback, string code = null)
         {
             string factoryCode = GetMethodCode(method.Method, code);
-            if (AsyncList.ContainsKey(factoryCode))
+            lock (AsyncList)
             {
-                return AsyncList[factoryCode];
+                if (AsyncList.ContainsKey(factoryCode))
+                {
+                    return AsyncList[factoryCode];
+                }
+                AsyncInvoker<T> invoker = new AsyncInvoker<T>(code, method, callback)
+                {
+                    FactoryCode = factoryCode
+                };
+                AsyncList.Add(factoryCode, invoker);
+                invoker.Invoke();
+                return invoker;
             }
-            AsyncInvoker<T> invoker = new AsyncInvoker<T>(code, method, callback)
-            {
-                FactoryCode = factoryCode
-            };
-            AsyncList.Add(factoryCode, invoker);
-            invoker.Invoke();
-            return invoker;
         }
         public static IAsyncInvoker Invoke<K, T>(K arg, Func<K, T> method, Action<T> callback, string code = null)
         {
             string factoryCode = GetMethodCode(method.Method, code);
-            if (AsyncList.ContainsKey(factoryCode))
+            lock (AsyncList)
             {
-                return AsyncList[factoryCode];
+                if (AsyncList.ContainsKey(factoryCode))
+                {
+                    return AsyncList[factoryCode];
+                }
+                var invoker = new AsyncInvoker<K, T>(code, method, callback)
+                {
+                    FactoryCode = factoryCode
+                };
+                AsyncList.Add(factoryCode, invoker);
+                invoker.Invoke(arg);
+                return invoker;
             }
-            var invoker = new AsyncInvoker<K, T>(code, method, callback)
-            {
-                FactoryCode = factoryCode
-            };
-            AsyncList.Add(factoryCode, invoker);
-            invoker.Invoke(arg);
-            return invoker;
         }
 
 
@@ -51,11 +57,14 @@ namespace Curtain.Framework.Framework.Async
 
         public static IAsyncInvoker GetInvoker(string factoryCode)
         {
-            if (AsyncList.ContainsKey(factoryCode))
+            lock (AsyncList)
             {
-                return AsyncList[factoryCode];
+                if (AsyncList.ContainsKey(factoryCode))
+                {
+                    return AsyncList[factoryCode];
+                }
+                return null;
             }
-            return null;
         }
         public static bool Cancel<T>(Func<T> method, string code = null)
         {
@@ -67,12 +76,15 @@ namespace Curtain.Framework.Framework.Async
         }
         public static bool Cancel(string factoryCode)
         {
-            if (AsyncList.ContainsKey(factoryCode))
+            lock (AsyncList)
             {
-                AsyncList[factoryCode].CancelInvoke();
-                return true;
+                if (AsyncList.ContainsKey(factoryCode))
+                {
+                    AsyncList[factoryCode].CancelInvoke();
+                    return true;
+                }
+                return false;
             }
-            return false;
         }
         public static bool? IsDoing<T>(Func<T> method, string code = null)
         {
@@ -84,11 +96,27 @@ namespace Curtain.Framework.Framework.Async
         }
         public static bool? IsDoing(string factoryCode)
         {
-            if (AsyncList.ContainsKey(factoryCode))
+            lock (AsyncList)
             {
-                return AsyncList[factoryCode].IsDoing;
+                if (AsyncList.ContainsKey(factoryCode))
+                {
+                    return AsyncList[factoryCode].IsDoing;
+                }
+                return null;
             }
-            return null;
+        }
+        /// <summary>
+        /// 移除调用，其代码已被新的调用占用时保留新的调用
+        /// </summary>
+        internal static void Remove(string factoryCode, IAsyncInvoker invoker)
+        {
+            lock (AsyncList)
+            {
+                if (GetInvoker(factoryCode) == invoker)
+                {
+                    AsyncList.Remove(factoryCode);
+                }
+            }
         }
         public static string GetMethodCode<T>(Func<T> method, string code = null)
         {

@@ -46,7 +46,7 @@ namespace Curtain.Framework.Framework.Async
             {
                 if (FactoryCode != null)
                 {
-                    AsyncFactory.AsyncList.Remove(FactoryCode);
+                    AsyncFactory.Remove(FactoryCode, this);
                 }
             }
             finally
@@ -63,7 +63,7 @@ namespace Curtain.Framework.Framework.Async
             {
                 if (FactoryCode != null)
                 {
-                    AsyncFactory.AsyncList.Remove(FactoryCode);
+                    AsyncFactory.Remove(FactoryCode, this);
                 }
                 if (Cancel || Callback == null)
                 {
@@ -128,7 +128,7 @@ namespace Curtain.Framework.Framework.Async
             {
                 if (FactoryCode != null)
                 {
-                    AsyncFactory.AsyncList.Remove(FactoryCode);
+                    AsyncFactory.Remove(FactoryCode, this);
                 }
             }
             finally
@@ -145,7 +145,7 @@ namespace Curtain.Framework.Framework.Async
             {
                 if (FactoryCode != null)
                 {
-                    AsyncFactory.AsyncList.Remove(FactoryCode);
+                    AsyncFactory.Remove(FactoryCode, this);
                 }
                 if (Cancel || Callback == null)
                 {

@@ -42,14 +42,13 @@ namespace Curtain.Framework.Barcode.QRCode
                 if (encodingOptions.Version != null && ex.Message.Contains("Data too big for requested version"))
                 {
                     qrcodeEncodingOptions.QrVersion = null;
-                    try
-                    {
-                        qrCode = Encoder.encode(contents, qrcodeEncodingOptions.ErrorCorrection,
-                            qrcodeEncodingOptions.Hints);
-                    }
-                    catch { }
+                    qrCode = Encoder.encode(contents, qrcodeEncodingOptions.ErrorCorrection,
+                        qrcodeEncodingOptions.Hints);
                 }
-
+                else
+                {
+                    throw;
+                }
             }
             if (qrCode == null)
             {

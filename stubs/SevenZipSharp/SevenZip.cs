@@ -293,6 +293,10 @@ namespace SevenZip
             foreach (var entry in Entries())
             {
                 string path = Path.Combine(directory, entry.Key);
+                if (!(Path.GetFullPath(path) + Path.DirectorySeparatorChar).StartsWith(Path.GetFullPath(directory).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                {
+                    throw new IOException("Entry outside the target directory: " + entry.Key);
+                }
                 if (entry.Value == null)
                 {
                     Directory.CreateDirectory(path);

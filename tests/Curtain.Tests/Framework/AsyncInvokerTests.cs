@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using System.Threading;
+using System.Threading.Tasks;
 using Curtain.Framework.Framework.Async;
 using Xunit;
 
@@ -71,6 +72,44 @@ namespace Curtain.Tests.Framework
             Assert.True(SpinWait.SpinUntil(() => finished == 2, 5000));
             Thread.Sleep(300);
             Assert.Equal(0, callbacks);
+        }
+
+        // AsyncFactory (internal): one registered call per method and code
+        private static readonly Type Factory = typeof(AsyncInvoker<>).Assembly.GetType("Curtain.Framework.Framework.Async.AsyncFactory");
+
+        private static AsyncInvoker<int> FactoryInvoke(Func<int> method, string code) =>
+            (AsyncInvoker<int>)Factory.GetMethods().Single(m => m.Name == "Invoke" && m.GetGenericArguments().Length == 1)
+                .MakeGenericMethod(typeof(int)).Invoke(null, new object[] { method, (Action<int>)(r => { }), code });
+
+        private static object Factory1(string name, string factoryCode) => Factory.GetMethod(name, new[] { typeof(string) }).Invoke(null, new object[] { factoryCode });
+
+        [Fact]
+        public void FactoryKeepsOneCallPerCode()
+        {
+            Func<ManualResetEventSlim, Func<int>> waiting = gate => () => { gate.Wait(); return 1; }; // one method for every gate
+            ManualResetEventSlim gate1 = new ManualResetEventSlim(), gate2 = new ManualResetEventSlim();
+            AsyncInvoker<int> first = FactoryInvoke(waiting(gate1), "f");
+            string code = first.FactoryCode;
+            Assert.True((bool)Factory1("Cancel", code));
+            AsyncInvoker<int> second = FactoryInvoke(waiting(gate2), "f");
+            Assert.NotSame(first, second);
+
+            // the cancelled call ends: the running one stays registered
+            gate1.Set();
+            Assert.True(SpinWait.SpinUntil(() => first.Result.IsCompleted, 5000));
+            Thread.Sleep(300);
+            Assert.Equal(true, Factory1("IsDoing", code));
+            Assert.Same(second, FactoryInvoke(waiting(gate2), "f"));
+            gate2.Set();
+            Assert.True(SpinWait.SpinUntil(() => Factory1("IsDoing", code) == null, 5000));
+
+            // quick calls from several threads at once, each ending on the pool and leaving the list
+            var quick = new AsyncInvoker<int>[4000];
+            Parallel.For(0, 8, t =>
+            {
+                for (int i = t; i < quick.Length; i += 8) quick[i] = FactoryInvoke(() => 2, "q" + i);
+            });
+            Assert.True(SpinWait.SpinUntil(() => quick.All(q => Factory1("GetInvoker", q.FactoryCode) == null), 5000));
         }
     }
 }

@@ -63,6 +63,11 @@ namespace Curtain.Tests.Framework
                 Assert.Equal(new Size(200, 200), image.Size);
                 Assert.Equal("https://example.com/curtain?part=003", Decode(image, BarcodeFormat.QR_CODE));
             }
+            // too long for any version, asked for or not: the encoder's own error
+            foreach (int? version in new int?[] { null, 1 })
+            {
+                Assert.Throws<WriterException>(() => QRCodeHelper.GetQRCodeImage(new string('x', 8000), options, new QRCodeEncodingOptions { Version = version }));
+            }
         }
 
         // version 1 (21 modules) into a 100 x 100 rect at (50, 50): 4 pixels a module, 84 x 84

@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using Curtain.Framework.Zip;
+using ICSharpCode.SharpZipLib.Core;
+using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
 
 namespace Curtain.Tests.Framework
@@ -137,6 +139,29 @@ namespace Curtain.Tests.Framework
 
             Assert.Equal(Listing(tree), Listing(Path.Combine(_root, "out")));
             Assert.True(Directory.Exists(Path.Combine(_root, "out/empty")));
+        }
+
+        [Fact]
+        public void SharpZipUnzipMakesMissingFoldersAndKeepsEntriesInside()
+        {
+            // an archive of file entries only, each holding its own name
+            Func<string, string[], string> zipOf = (name, entries) =>
+            {
+                string path = Path.Combine(_root, name);
+                using (var zip = new ZipOutputStream(File.Create(path)))
+                    foreach (string entry in entries)
+                    {
+                        zip.PutNextEntry(new ZipEntry(entry));
+                        zip.Write(Encoding.UTF8.GetBytes(entry), 0, Encoding.UTF8.GetByteCount(entry));
+                    }
+                return path;
+            };
+            string outDir = Path.Combine(_root, "out");
+            Assert.Equal(2, SharpZipLibHelper.Unzip(zipOf("plain.zip", new[] { "top.txt", "sub/deep/a.txt" }), outDir, TargetExistsDoMode.Cover));
+            Assert.Equal(new[] { "sub/deep/a.txt=sub/deep/a.txt", "top.txt=top.txt" }, Listing(outDir));
+
+            Assert.Throws<InvalidNameException>(() => SharpZipLibHelper.Unzip(zipOf("climb.zip", new[] { "../evil.txt" }), outDir, TargetExistsDoMode.Cover));
+            Assert.False(File.Exists(Path.Combine(_root, "evil.txt")));
         }
 
         // target archive "a.zip" and target file "out/a.txt" exist already

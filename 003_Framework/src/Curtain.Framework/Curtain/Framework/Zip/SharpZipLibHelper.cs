@@ -414,12 +414,19 @@ namespace Curtain.Framework.Zip
                     {
                         string directoryName = Path.Combine(unzipDirectory, Path.GetDirectoryName(entry.Name));
                         string filePath = Path.Combine(unzipDirectory, entry.Name);
+                        // 条目路径（..、根路径）不能超出解压目录
+                        if (!Path.GetFullPath(filePath).StartsWith(Path.GetFullPath(unzipDirectory).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                        {
+                            throw new ICSharpCode.SharpZipLib.Core.InvalidNameException("压缩包条目路径超出解压目录：" + entry.Name);
+                        }
                         if (entry.IsDirectory)
                         {
                             Directory.CreateDirectory(directoryName);
                         }
                         else
                         {
+                            // 压缩包可以不含文件夹条目
+                            Directory.CreateDirectory(directoryName);
                             if (tedMode != TargetExistsDoMode.Cover && File.Exists(filePath))
                             {
                                 filePath = ZipFileHelper.GetSaveAsFileName(filePath);
