@@ -1,5 +1,8 @@
+using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using Curtain.Net.Sockets.PLC;
@@ -128,6 +131,32 @@ namespace Curtain.Tests.Sockets
             ui.Join(5000);
 
             Assert.Equal(formThread, eventThread);
+        }
+
+        public class RaceModel<T> : SimpleSocketServerModel { }
+
+        [Fact]
+        public void ServerModel_OneATypeFromManyThreadsAtOnce()
+        {
+            MethodInfo create = typeof(ServerModel).GetMethod("CreateModel");
+            Type arg = typeof(int);
+            for (int n = 0; n < 100; n++, arg = arg.MakeArrayType())
+            {
+                MethodInfo make = create.MakeGenericMethod(typeof(RaceModel<>).MakeGenericType(arg)); // a type not asked for yet
+                var models = new object[4];
+                Exception error = null;
+                var start = new Barrier(4);
+                var threads = Enumerable.Range(0, 4).Select(i => new Thread(() =>
+                {
+                    start.SignalAndWait();
+                    try { models[i] = make.Invoke(null, null); }
+                    catch (Exception ex) { error = ex; }
+                })).ToList();
+                threads.ForEach(t => t.Start());
+                threads.ForEach(t => t.Join());
+                Assert.Null(error);
+                Assert.All(models, m => Assert.Same(models[0], m));
+            }
         }
     }
 }

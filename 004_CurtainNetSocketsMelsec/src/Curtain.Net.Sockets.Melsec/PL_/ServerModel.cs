@@ -23,6 +23,7 @@ namespace Curtain.Net.Sockets.PLC.Model
         public static T CreateModel<T>() where T : IServerModel, new()
         {
             Type type = typeof(T);
+            lock (_factory)//多个线程同时创建服务端
             if (_factory.ContainsKey(type))
             {
                 return (T)_factory[type];

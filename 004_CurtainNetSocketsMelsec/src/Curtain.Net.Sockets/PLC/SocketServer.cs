@@ -142,6 +142,7 @@ namespace Curtain.Net.Sockets.PLC
 
             Socket csocket = null;
             var cs=new ClientSession();
+            lock (clients)//接收与断开在不同线程
             clients.Add(cs.ID, cs);
             try
             {
@@ -562,6 +563,7 @@ namespace Curtain.Net.Sockets.PLC
         {
             cs?.Socket?.Close();
             cs?.Clear();
+            lock (clients)
             clients.Remove(cs.ID);
         }
 
@@ -714,12 +716,15 @@ namespace Curtain.Net.Sockets.PLC
             this.Close();
             Socket = null;
 
-            foreach (var row in new List<ClientSession>(clients.Values))
+            lock (clients)
             {
-                row.Socket?.Close();
-                row.Clear();
+                foreach (var row in new List<ClientSession>(clients.Values))
+                {
+                    row.Socket?.Close();
+                    row.Clear();
+                }
+                clients.Clear();
             }
-            clients.Clear();
 
             OnServerStoped(EventArgs.Empty);
         }
