@@ -39,7 +39,7 @@ namespace Curtain.Tests.WebMes
         }
 
         /// <summary>
-        /// /json 以 JSON 回显；?WSDL 答命名空间；/soap 以 SOAP 回显方法与参数；其余以 XML 回显
+        /// /json 以 JSON 回显；?WSDL 答命名空间；/soap 以 SOAP 回显方法与参数 (Clear 无返回值)；其余以 XML 回显
         /// </summary>
         private void Serve()
         {
@@ -62,7 +62,7 @@ namespace Curtain.Tests.WebMes
                 {
                     XElement call = XElement.Parse(body).Elements().First().Elements().First();
                     XNamespace soap = "http://schemas.xmlsoap.org/soap/envelope/";
-                    answer = new XElement(soap + "Envelope", new XElement(soap + "Body", new XElement("R", new XElement("Result",
+                    answer = new XElement(soap + "Envelope", new XElement(soap + "Body", call.Name.LocalName == "Clear" ? new XElement("ClearResponse") : new XElement("R", new XElement("Result",
                         new XElement("action", q.Headers["SOAPAction"]),
                         new XElement("call", call.Name.LocalName + ":" + string.Join(",", call.Elements().Select(e => e.Name.LocalName + "=" + e.Value))))))).ToString();
                 }
@@ -138,6 +138,8 @@ namespace Curtain.Tests.WebMes
             Assert.Equal("root", doc.DocumentElement.Name);
             Assert.Equal("\"http://t005.test/Add\"", doc.DocumentElement["action"].InnerText);
             Assert.Equal("Add:a=2", doc.DocumentElement["call"].InnerText);
+            // 无返回值的方法：应答元素没有子节点
+            Assert.Equal("", XmlClient.Soap(url + "soap", "Clear", new Hashtable()).DocumentElement.InnerXml);
         }
     }
 }

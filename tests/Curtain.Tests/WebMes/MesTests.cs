@@ -108,8 +108,9 @@ namespace Curtain.Tests.WebMes
         {
             HttpContext context = TestWeb.Context();
             context.Session["userId"] = "1";
-            Assert.True(mes.RightCheck("plan_list"));
-            Assert.False(mes.RightCheck("user_list"));
+            Assert.True(mes.RightCheck("pages/plan/plan_list.aspx"));
+            Assert.False(mes.RightCheck("pages/system/user_list.aspx"));
+            Assert.False(mes.RightCheck("plan")); // only part of a granted function's name
             Assert.Equal(new[] { "10", "20" }, mes.RightPurview(0).Split(',').OrderBy(p => p));
             context.Session["userId"] = "t005_1";
             Assert.Equal("", mes.RightPurview(0));

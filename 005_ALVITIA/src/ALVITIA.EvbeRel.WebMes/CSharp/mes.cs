@@ -404,7 +404,7 @@ namespace ALVITIA.EvbeRel.WebMes
 	                    TP_SYS_FUNCTION f
 	                    LEFT JOIN TP_MST_USERRIGHT r ON f.FUNCTIONCODE = r.FUNCTIONCODE 
                     WHERE
-	                    f.FULLNAME LIKE '%' || @FULLNAME@ || '%'
+	                    f.FULLNAME = @FULLNAME@
 	                    AND r.USERID = @USERID@
                     ", new CDAParameter("FULLNAME", functionFullName),
                     new CDAParameter("USERID", HttpContext.Current.Session["userId"])).Rows.Count > 0;

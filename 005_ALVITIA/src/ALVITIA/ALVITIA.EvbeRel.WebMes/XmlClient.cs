@@ -127,7 +127,7 @@ namespace ALVITIA.EvbeRel.WebMes
             //获取HttpWebResponse返回的SOAP信息中的Body部分
             XmlNamespaceManager Xns = new XmlNamespaceManager(responseDoc.NameTable);
             Xns.AddNamespace("soap", "http://schemas.xmlsoap.org/soap/envelope/");
-            strResultt = responseDoc.SelectSingleNode("//soap:Body/*/*", Xns).InnerXml;
+            strResultt = responseDoc.SelectSingleNode("//soap:Body/*/*", Xns)?.InnerXml; // 无返回值的方法没有子节点
 
             //解析获取的信息
             retXmlDoc.LoadXml("<root>" + strResultt + "</root>");
