@@ -290,10 +290,11 @@ namespace SevenZip
         /// <summary>Extracts all entries into directory, overwriting files there.</summary>
         public void ExtractArchive(string directory)
         {
+            string root = Path.GetFullPath(directory).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             foreach (var entry in Entries())
             {
                 string path = Path.Combine(directory, entry.Key);
-                if (!(Path.GetFullPath(path) + Path.DirectorySeparatorChar).StartsWith(Path.GetFullPath(directory).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                if (!(Path.GetFullPath(path) + Path.DirectorySeparatorChar).StartsWith(root, StringComparison.Ordinal))
                 {
                     throw new IOException("Entry outside the target directory: " + entry.Key);
                 }

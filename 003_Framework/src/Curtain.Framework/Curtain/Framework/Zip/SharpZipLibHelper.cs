@@ -404,6 +404,8 @@ namespace Curtain.Framework.Zip
 
 
             var n = 0;
+            // 条目路径（..、根路径）不能超出解压目录
+            string unzipRoot = Path.GetFullPath(unzipDirectory).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             using (FileStream zipedStream = File.Open(zipedFile, FileMode.Open, FileAccess.Read))
             {
                 using (ZipInputStream zipStream = new ZipInputStream(zipedStream))
@@ -414,8 +416,7 @@ namespace Curtain.Framework.Zip
                     {
                         string directoryName = Path.Combine(unzipDirectory, Path.GetDirectoryName(entry.Name));
                         string filePath = Path.Combine(unzipDirectory, entry.Name);
-                        // 条目路径（..、根路径）不能超出解压目录
-                        if (!Path.GetFullPath(filePath).StartsWith(Path.GetFullPath(unzipDirectory).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar, StringComparison.Ordinal))
+                        if (!Path.GetFullPath(filePath).StartsWith(unzipRoot, StringComparison.Ordinal))
                         {
                             throw new ICSharpCode.SharpZipLib.Core.InvalidNameException("压缩包条目路径超出解压目录：" + entry.Name);
                         }
