@@ -1,7 +1,7 @@
 /*
  * Stand-in for kernel32.dll's GetPrivateProfileString / WritePrivateProfileString (the ANSI forms that
  * Curtain's Win32.cs imports from "kernel32") on Linux/Mono. Built into libCurtainKernel32.so by
- * 001_CurtainSource40/Curtain.csproj and mapped to "kernel32" by Curtain.dll.config (Mono dllmap).
+ * Curtain/Curtain.csproj and mapped to "kernel32" by Curtain.dll.config (Mono dllmap).
  *
  * Windows behaviour kept: section and key names are matched without case; blanks around names and values
  * are ignored; a value in matching single or double quotes is returned without them; a missing key gives
