@@ -24,17 +24,17 @@ stop_pid "$run/fastcgi.pid"
 [ "${1:-}" = stop ] && { echo "WebMes stopped"; exit 0; }
 
 # Build part 005 (with 002 and 004).
-dotnet build "$repo/005_ALVITIA/ALVITIA.EvbeRel.WebMes.csproj" -nologo -v q >/dev/null
+dotnet build "$repo/ALVITIA.EvbeRel.WebMes/ALVITIA.EvbeRel.WebMes.csproj" -nologo -v q >/dev/null
 
 # Database webmes: create if missing, then the Oracle built-ins, schema and seed (all idempotent).
 psql -d postgres -tAc "SELECT 1 FROM pg_database WHERE datname = 'webmes'" | grep -q 1 || createdb webmes
 psql -d webmes -q -v ON_ERROR_STOP=1 -f "$repo/stubs/Oracle.ManagedDataAccess/builtins.sql"
-psql -d webmes -q -v ON_ERROR_STOP=1 -f "$repo/005_ALVITIA/sql/webmes.sql"
+psql -d webmes -q -v ON_ERROR_STOP=1 -f "$repo/ALVITIA.EvbeRel.WebMes/sql/webmes.sql"
 
 # Site: the example's files plus the built assemblies in bin/.
 rm -rf "$run/site"; mkdir -p "$run/site/bin" "$run/logs"
 cp "$here/Web.config" "$here/Global.asax" "$here/mes.ashx" "$run/site/"
-cp "$repo/005_ALVITIA/bin/Debug/net48/"*.dll "$run/site/bin/"
+cp "$repo/ALVITIA.EvbeRel.WebMes/bin/Debug/net48/"*.dll "$run/site/bin/"
 cat > "$run/nginx.conf" <<CONF
 pid $run/nginx.pid;
 error_log $run/logs/nginx-error.log;

@@ -22,7 +22,7 @@ namespace Curtain.Tests.WebMes
         {
             string dir = Repo();
             Exec(File.ReadAllText(Path.Combine(dir, "stubs/Oracle.ManagedDataAccess/builtins.sql")));
-            Exec(File.ReadAllText(Path.Combine(dir, "005_ALVITIA/sql/webmes.sql")));
+            Exec(File.ReadAllText(Path.Combine(dir, "ALVITIA.EvbeRel.WebMes/sql/webmes.sql")));
             return true;
         });
 
