@@ -95,22 +95,22 @@ namespace ALVITIA.EvbeRel.WebMes
             {
                 List<CDAParameter> sqlPara = new List<CDAParameter>();
                 string column = "";
-                string columnParkmeter = "";
+                string columnParameter = "";
                 for (int i = 0; i < columnNames.Count; i++)
                 {
                     if (i > 0)
                     {
                         column += ",";
-                        columnParkmeter += ",";
+                        columnParameter += ",";
                     }
 
                     column += columnNames[i].ToString();
-                    columnParkmeter += "@" + columnNames[i].ToString()+ "@";
+                    columnParameter += "@" + columnNames[i].ToString()+ "@";
 
                     sqlPara.Add(new CDAParameter(columnNames[i].ToString(), DBNull.Value));
                 }
 
-                string strSql = "insert into " + QuoteIdentifier(tableName) + "(" + column + ") values (" + columnParkmeter + ")";
+                string strSql = "insert into " + QuoteIdentifier(tableName) + "(" + column + ") values (" + columnParameter + ")";
 
                 for (int j = 0; j < dataTable.Rows.Count; j++)
                 {

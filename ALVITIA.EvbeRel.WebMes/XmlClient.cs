@@ -119,7 +119,7 @@ namespace ALVITIA.EvbeRel.WebMes
             SetWebRequest(request);
             byte[] data = EncodeParsToSoap(Pars, XmlNs, MethodName);
             WriteRequestData(request, data);
-            string strResultt = "";
+            string strResult = "";
             XmlDocument retXmlDoc = new XmlDocument(); //请求返回结果的XmlDocument对象
             retXmlDoc.XmlResolver = null;
             XmlDocument responseDoc = ReadXmlResponse(request.GetResponse());//返回请求的结果
@@ -127,12 +127,12 @@ namespace ALVITIA.EvbeRel.WebMes
             //获取HttpWebResponse返回的SOAP信息中的Body部分
             XmlNamespaceManager Xns = new XmlNamespaceManager(responseDoc.NameTable);
             Xns.AddNamespace("soap", "http://schemas.xmlsoap.org/soap/envelope/");
-            strResultt = responseDoc.SelectSingleNode("//soap:Body/*/*", Xns)?.InnerXml; // 无返回值的方法没有子节点
+            strResult = responseDoc.SelectSingleNode("//soap:Body/*/*", Xns)?.InnerXml; // 无返回值的方法没有子节点
 
             //解析获取的信息
-            retXmlDoc.LoadXml("<root>" + strResultt + "</root>");
+            retXmlDoc.LoadXml("<root>" + strResult + "</root>");
 
-            AddDelaration(retXmlDoc);
+            AddDeclaration(retXmlDoc);
 
             return retXmlDoc;
         }
@@ -164,7 +164,7 @@ namespace ALVITIA.EvbeRel.WebMes
         {
             XmlDocument xmlDoc = new XmlDocument();
             xmlDoc.LoadXml("<soap:Envelope xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\" xmlns:soap=\"http://schemas.xmlsoap.org/soap/envelope/\"></soap:Envelope>");
-            AddDelaration(xmlDoc);
+            AddDeclaration(xmlDoc);
             XmlElement soapBody = xmlDoc.CreateElement("soap", "Body", "http://schemas.xmlsoap.org/soap/envelope/");
             XmlElement soapMethod = xmlDoc.CreateElement(MethodName);
             soapMethod.SetAttribute("xmlns", XmlNs);
@@ -279,7 +279,7 @@ namespace ALVITIA.EvbeRel.WebMes
         /// 向Xml文档头部添加version=1.0; encoding="utf-8"编码标志
         /// </summary>
         /// <param name="doc">xmlDiument对象</param>
-        private static void AddDelaration(XmlDocument doc)
+        private static void AddDeclaration(XmlDocument doc)
         {
             XmlDeclaration dec = doc.CreateXmlDeclaration("1.0", "utf-8", null);
             doc.InsertBefore(dec, doc.DocumentElement);
