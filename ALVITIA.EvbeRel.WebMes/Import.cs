@@ -42,8 +42,8 @@ namespace ALVITIA.EvbeRel.WebMes
                 //OleDbConnection.GetOleDbSchemaTable 方法（Guid，Object[]） GetOleDbSchemaTable：检索数据库架构信息 
                 DataTable sheetsName = conn.GetOleDbSchemaTable(OleDbSchemaGuid.Tables, new object[] { null, null, null, "Table" });
                 //创建对象表：sheetsName表类型的虚拟表 
-                string sT = sheetsName.Rows[0][2].ToString(); //得到对象表的名称 
-                string strExcel = string.Format("SELECT * FROM [{0}]", sT);
+                string sheetName = sheetsName.Rows[0][2].ToString(); //得到对象表的名称 
+                string strExcel = string.Format("SELECT * FROM [{0}]", sheetName);
 
                 if (sqlWhere != "")
                 {
@@ -89,7 +89,7 @@ namespace ALVITIA.EvbeRel.WebMes
             //开启事务 
             conn.BeginTransaction();
 
-            int rowIndex2 = 0;
+            int rowIndex = 0;
 
             try
             {
@@ -115,7 +115,7 @@ namespace ALVITIA.EvbeRel.WebMes
                 for (int j = 0; j < dataTable.Rows.Count; j++)
                 {
                     //行号
-                    rowIndex2 = j + 2;
+                    rowIndex = j + 2;
 
                     for (int i2 = 0; i2 < columnNames.Count; i2++)
                     {
@@ -131,7 +131,7 @@ namespace ALVITIA.EvbeRel.WebMes
             {
                 //回滚事物
                 conn.Rollback();
-                restMsg = "行号：" + rowIndex2 + " 数据错误，请检查Excel数据文件！";
+                restMsg = "行号：" + rowIndex + " 数据错误，请检查Excel数据文件！";
             }
 
             return restMsg;
