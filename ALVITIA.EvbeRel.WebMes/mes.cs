@@ -28,9 +28,7 @@ namespace ALVITIA.EvbeRel.WebMes
             {
                 string userId = "";
                 DateTime now = DateTime.Now;
-                Guid g;
-                g = Guid.NewGuid();
-                string strGuid = g.ToString();
+                string strGuid = Guid.NewGuid().ToString();
                 da.BeginTransaction();
                 // 查询用户是否正确
                 DataTable checkIsOK = da.ExecuteDatatable(@"
