@@ -171,7 +171,7 @@ namespace Curtain.Net.Sockets.PLC.Model.Siemens
             }
             else if (plc_m.Value is byte)
             {
-                value = (byte)data[0];
+                value = data[0];
             }
             else if (plc_m.Value is short)
             {
