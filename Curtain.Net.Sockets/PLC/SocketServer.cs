@@ -457,12 +457,12 @@ namespace Curtain.Net.Sockets.PLC
                 return;
             }
             catch (SocketException se)
-            {;
+            {
                 OnClientDown(rs, se);
                 return;
             }
             catch (Exception ex)
-            {;
+            {
                 OnReceiveException(rs, ex, true);
                 return;
             }
