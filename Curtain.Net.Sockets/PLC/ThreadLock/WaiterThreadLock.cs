@@ -15,7 +15,7 @@ namespace Curtain.Net.Sockets.PLC.ThreadLock
         /// <summary>
         /// 线程占用次数
         /// </summary>
-        private int _interlocke = 0;
+        private int _lockCount = 0;
 
         /// <summary>
         /// 标记当前是否已经锁过了
@@ -25,7 +25,7 @@ namespace Curtain.Net.Sockets.PLC.ThreadLock
         /// <summary>
         /// 检查是否有等候对象
         /// </summary>
-        public bool HasWaiter => _interlocke != 0;
+        public bool HasWaiter => _lockCount != 0;
 
         public void Dispose() => _waiterLock?.Close();
 
@@ -36,7 +36,7 @@ namespace Curtain.Net.Sockets.PLC.ThreadLock
         /// <returns>如果线程已经获取写访问权限，则为 true；否则为 false。</returns>
         public bool Lock(int timeout = -1)
         {
-            if (Interlocked.Increment(ref _interlocke) == 1)
+            if (Interlocked.Increment(ref _lockCount) == 1)
             {
                 return Locked = true;
             }
@@ -55,7 +55,7 @@ namespace Curtain.Net.Sockets.PLC.ThreadLock
         /// </summary>
         public void Unlock()
         {
-            if (Interlocked.Decrement(ref _interlocke) == 0)
+            if (Interlocked.Decrement(ref _lockCount) == 0)
             {
                 Locked = false;
                 return;
