@@ -54,12 +54,12 @@ namespace Curtain.Framework.Barcode.OneD
         /// <param name="format"> 编码格式 </param>
         public static OneDData Encode(string contents, int width, OneDFormat format = OneDFormat.CODE_128)
         {
-            var qrCodeData = Encode(contents, format);
-            if (qrCodeData == null)
+            var data = Encode(contents, format);
+            if (data == null)
             {
                 return null;
             }
-            return Encode(qrCodeData, width);
+            return Encode(data, width);
         }
         
         /// <summary>
