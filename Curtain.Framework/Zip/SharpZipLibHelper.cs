@@ -196,7 +196,7 @@ namespace Curtain.Framework.Zip
                     DirectoryInfo di = new DirectoryInfo(tozipDirectory);
                     zipStream.Password = zipPassword;
                     zipStream.SetLevel(level);
-                    ZipSetp(tozipDirectory, zipStream, di.Name);
+                    ZipStep(tozipDirectory, zipStream, di.Name);
                     zipStream.Finish();
                     return 0;
                 }
@@ -207,7 +207,7 @@ namespace Curtain.Framework.Zip
             }
         }
 
-        private static void ZipSetp(string tozipDirectory, ZipOutputStream zipStream, string parentPath)
+        private static void ZipStep(string tozipDirectory, ZipOutputStream zipStream, string parentPath)
         {
             string[] filenames = Directory.GetFileSystemEntries(tozipDirectory);
             var p = parentPath;
@@ -218,7 +218,7 @@ namespace Curtain.Framework.Zip
                 if (Directory.Exists(file))
                 {
                     string childPath = Path.Combine(parentPath, Path.GetFileName(file));
-                    ZipSetp(file, zipStream, childPath);
+                    ZipStep(file, zipStream, childPath);
                 }
                 else
                 {
