@@ -133,11 +133,11 @@ namespace Curtain.Framework.Zip
             }
             try
             {
-                using (FileStream tozipStream = File.Open(zipedFile, FileMode.Create, FileAccess.ReadWrite))
+                using (FileStream zipedStream = File.Open(zipedFile, FileMode.Create, FileAccess.ReadWrite))
                 {
                     using (var fileStream = File.Open(tozipFile, FileMode.Open, FileAccess.Read))
                     {
-                        ZipInn(fileStream, tozipStream, Path.GetFileName(tozipFile), zipPassword, level);
+                        ZipInn(fileStream, zipedStream, Path.GetFileName(tozipFile), zipPassword, level);
                         return (int)fileStream.Length;
                     }
                 }
