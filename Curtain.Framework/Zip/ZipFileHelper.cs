@@ -32,14 +32,14 @@ namespace Curtain.Framework.Zip
             string extension = Path.GetExtension(fileName);
             string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(fileName);
             var directory = Path.GetDirectoryName(fileName);
-            string directoryName = Path.Combine(directory, fileNameWithoutExtension) + " - (1)";
+            string saveAsName = Path.Combine(directory, fileNameWithoutExtension) + " - (1)";
             var n = 1;
-            while (File.Exists(directoryName + extension))
+            while (File.Exists(saveAsName + extension))
             {
                 n++;
-                directoryName = Path.Combine(directory, fileNameWithoutExtension) + n.ToString(" - (#)");
+                saveAsName = Path.Combine(directory, fileNameWithoutExtension) + n.ToString(" - (#)");
             }
-            return directoryName + extension;
+            return saveAsName + extension;
         }
 
         internal static string GetSaveAsDirectoryName(string directoryName)
