@@ -210,8 +210,7 @@ namespace Curtain.Framework.Zip
         private static void ZipStep(string tozipDirectory, ZipOutputStream zipStream, string parentPath)
         {
             string[] filenames = Directory.GetFileSystemEntries(tozipDirectory);
-            var p = parentPath;
-            var d = new ZipEntry(p + Path.DirectorySeparatorChar.ToString());
+            var d = new ZipEntry(parentPath + Path.DirectorySeparatorChar.ToString());
             zipStream.PutNextEntry(d);
             foreach (string file in filenames)
             {
@@ -358,8 +357,7 @@ namespace Curtain.Framework.Zip
 
         private static void UnzipInn(Stream outStream, ZipInputStream zipStream)
         {
-            ZipEntry entry;
-            var hasEntry = (entry = zipStream.GetNextEntry()) != null;
+            var hasEntry = zipStream.GetNextEntry() != null;
             if (hasEntry)
             {
                 zipStream.CopyTo(outStream);
