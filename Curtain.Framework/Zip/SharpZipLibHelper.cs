@@ -210,8 +210,8 @@ namespace Curtain.Framework.Zip
         private static void ZipStep(string tozipDirectory, ZipOutputStream zipStream, string parentPath)
         {
             string[] filenames = Directory.GetFileSystemEntries(tozipDirectory);
-            var d = new ZipEntry(parentPath + Path.DirectorySeparatorChar.ToString());
-            zipStream.PutNextEntry(d);
+            var directoryEntry = new ZipEntry(parentPath + Path.DirectorySeparatorChar.ToString());
+            zipStream.PutNextEntry(directoryEntry);
             foreach (string file in filenames)
             {
                 if (Directory.Exists(file))
