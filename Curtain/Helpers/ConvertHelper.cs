@@ -767,14 +767,14 @@ namespace Curtain.Helpers
             }
             if (String.IsNullOrWhiteSpace(format))
             {
-                if (DateTime.TryParse(value, out DateTime _popo_2))
+                if (DateTime.TryParse(value, out DateTime date))
                 {
-                    return _popo_2;
+                    return date;
                 }
             }
-            else if (DateTime.TryParseExact(value, format, null, System.Globalization.DateTimeStyles.None, out DateTime _popo_1))
+            else if (DateTime.TryParseExact(value, format, null, System.Globalization.DateTimeStyles.None, out DateTime exactDate))
             {
-                return _popo_1;
+                return exactDate;
             }
             return null;
         }
@@ -792,16 +792,16 @@ namespace Curtain.Helpers
             {
                 return default_value;
             }
-            string _popo_1 = (value?.ToString() ?? String.Empty).ToUpper();
-            if (String.IsNullOrWhiteSpace(_popo_1))
+            string text = (value?.ToString() ?? String.Empty).ToUpper();
+            if (String.IsNullOrWhiteSpace(text))
             {
                 return default_value;
             }
-            if ("TRUE" == _popo_1 || "YES" == _popo_1 || "T" == _popo_1 || "Y" == _popo_1 || "1" == _popo_1)
+            if ("TRUE" == text || "YES" == text || "T" == text || "Y" == text || "1" == text)
             {
                 return true;
             }
-            if (int.TryParse(_popo_1, out int _popo_2) && _popo_2 > 0)
+            if (int.TryParse(text, out int number) && number > 0)
             {
                 return true;
             }
