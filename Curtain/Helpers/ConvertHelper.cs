@@ -25,23 +25,23 @@ namespace Curtain.Helpers
 
         public static String GetAmoutInWords(decimal value)
         {
-            return GetAmoutInWords(value.ToString(AMOUTTOWORDSFORMAT), value < 0);
+            return GetAmoutInWords(value.ToString(AMOUNTTOWORDSFORMAT), value < 0);
         }
         public static String GetAmoutInWords(double value)
         {
-            return GetAmoutInWords(value.ToString(AMOUTTOWORDSFORMAT), value < 0);
+            return GetAmoutInWords(value.ToString(AMOUNTTOWORDSFORMAT), value < 0);
         }
         public static String GetAmoutInWords(float value)
         {
-            return GetAmoutInWords(value.ToString(AMOUTTOWORDSFORMAT), value < 0);
+            return GetAmoutInWords(value.ToString(AMOUNTTOWORDSFORMAT), value < 0);
         }
         public static String GetAmoutInWords(long value)
         {
-            return GetAmoutInWords(value.ToString(AMOUTTOWORDSFORMAT), value < 0);
+            return GetAmoutInWords(value.ToString(AMOUNTTOWORDSFORMAT), value < 0);
         }
         public static String GetAmoutInWords(int value)
         {
-            return GetAmoutInWords(value.ToString(AMOUTTOWORDSFORMAT), value < 0);
+            return GetAmoutInWords(value.ToString(AMOUNTTOWORDSFORMAT), value < 0);
         }
 
         private static String GetAmoutInWords(String value, bool hasNegative)
@@ -53,7 +53,7 @@ namespace Curtain.Helpers
             }
             return Regex.Replace(result, ".", m => "负元空零壹贰叁肆伍陆柒捌玖空空空空空空空分角拾佰仟萬億兆京垓秭穰".Substring(m.Value[0] - '-', 1)) + '整';
         }
-        private const String AMOUTTOWORDSFORMAT = "#L#E#D#C#K#E#D#C#J#E#D#C#I#E#D#C#H#E#D#C#G#E#D#C#F#E#D#C#.0B0A";
+        private const String AMOUNTTOWORDSFORMAT = "#L#E#D#C#K#E#D#C#J#E#D#C#I#E#D#C#H#E#D#C#G#E#D#C#F#E#D#C#.0B0A";
 
         #endregion -- 金额大小写 --
 
