@@ -117,12 +117,12 @@ namespace Curtain.Systems.Cryptography
         /// 调整字节数组长度
         /// </summary>
         /// <param name="value">字节数组</param>
-        /// <param name="legth">数组长度</param>
+        /// <param name="length">数组长度</param>
         /// <returns>新数组</returns>
-        private static byte[] ReLengthBytes(byte[] value, int legth)
+        private static byte[] ReLengthBytes(byte[] value, int length)
         {
-            byte[] temp = new byte[legth];
-            if (value.Length <= legth)
+            byte[] temp = new byte[length];
+            if (value.Length <= length)
             {
                 for (int i = 0; i < value.Length; i++)
                 {
