@@ -120,8 +120,8 @@ namespace Curtain.Systems.Serialization
                 return;
             }
             try {
-                var jsFormater = new System.Runtime.Serialization.Json.DataContractJsonSerializer(value.GetType());
-                jsFormater.WriteObject(stream, value);
+                var serializer = new System.Runtime.Serialization.Json.DataContractJsonSerializer(value.GetType());
+                serializer.WriteObject(stream, value);
             } catch (Exception ex) {
                 throw ex;
             }
@@ -157,8 +157,8 @@ namespace Curtain.Systems.Serialization
                 return default(T);
             }
             try {
-                var jsFormater = new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(T));
-                return (T)jsFormater.ReadObject(stream);
+                var serializer = new System.Runtime.Serialization.Json.DataContractJsonSerializer(typeof(T));
+                return (T)serializer.ReadObject(stream);
             } catch (Exception ex) {
                 throw ex;
             }
