@@ -239,29 +239,29 @@ namespace Curtain.Log
                 }
                 return DefaultLogger;
             } else {
-                Logger loger;
+                Logger log;
                 lock (LoggersLock) {
                     if (Loggers == null) {
                         Loggers = new Dictionary<string, Logger>();
-                        loger = new Logger { Name = logger, FilePrefix = logger };
+                        log = new Logger { Name = logger, FilePrefix = logger };
                         if (logInfo != null) {
-                            SetLogInfo(loger, logInfo);
+                            SetLogInfo(log, logInfo);
                         }
-                        Loggers.Add(logger, loger);
+                        Loggers.Add(logger, log);
                     } else if (Loggers.ContainsKey(logger)) {
-                        loger = Loggers[logger];
+                        log = Loggers[logger];
                         if (logInfo != null & allwaysInfo) {
-                            SetLogInfo(loger, logInfo);
+                            SetLogInfo(log, logInfo);
                         }
                     } else {
-                        loger = new Logger { Name = logger, FilePrefix = logger };
+                        log = new Logger { Name = logger, FilePrefix = logger };
                         if (logInfo != null) {
-                            SetLogInfo(loger, logInfo);
+                            SetLogInfo(log, logInfo);
                         }
-                        Loggers.Add(logger, loger);
+                        Loggers.Add(logger, log);
                     }
                 }
-                return loger;
+                return log;
             }
         }
 
