@@ -196,18 +196,18 @@ namespace Curtain.Helpers
         /// <returns>第几周，负数表示属于上月的周</returns>
         public static int WeekIndexOfMonth(DateTime date)
         {
-            DateTime January = new DateTime(date.Year, date.Month, 1);                //当月1日
+            DateTime firstDateMonth = new DateTime(date.Year, date.Month, 1);         //当月1日
 
             //开始日期就是 1 号的情况
-            if (January.DayOfWeek == WeekBegin)
+            if (firstDateMonth.DayOfWeek == WeekBegin)
             {
-                return ((date.Date - January).Days) / 7 + 1;
+                return ((date.Date - firstDateMonth).Days) / 7 + 1;
             }
 
             //第一个 开始日（默认周日） 月的索引
-            January = January.AddDays(8 - DayIndexInWeek(January));                     //当月第一个周开始日
-            if (date >= January) return (date.Date - January).Days / 7 + 1;
-            else return -WeekIndexOfMonth(January.AddDays(-7));
+            firstDateMonth = firstDateMonth.AddDays(8 - DayIndexInWeek(firstDateMonth));     //当月第一个周开始日
+            if (date >= firstDateMonth) return (date.Date - firstDateMonth).Days / 7 + 1;
+            else return -WeekIndexOfMonth(firstDateMonth.AddDays(-7));
         }
 
         /// <summary>
