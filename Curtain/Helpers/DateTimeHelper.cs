@@ -131,8 +131,7 @@ namespace Curtain.Helpers
         {
             DateTime firstDateInYear = new DateTime(year, 1, 1);                                                        //当年的第一天
             int days = (DateTime.IsLeapYear(year) ? 366 : 365) + DayIndexInWeek(firstDateInYear) - 1;                   //当年的 天数 加上 第一天之前的固定时间
-            int result = days / 7;
-            return result;
+            return days / 7;
         }
 
         /// <summary>
@@ -179,8 +178,7 @@ namespace Curtain.Helpers
         {
             DateTime firstDateMonth = new DateTime(year, month, 1);                                                             //当月第一天
             int days = DateTime.DaysInMonth(year, month) + DayIndexInWeek(firstDateMonth) - 1;                                   //当月的 天数 加上 第一天之前的固定时间
-            int result = days / 7;
-            return result;
+            return days / 7;
         }
         #endregion
 
