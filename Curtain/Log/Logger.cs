@@ -557,48 +557,48 @@ namespace Curtain.Log
 
             var fileName = Path.Combine(path, FilePrefix + "_" + name + "_" + FileSuffix + _extension);
 
-            var db = new StringBuilder();
+            var builder = new StringBuilder();
             if (_output_count == 0) {
                 if (SpacerType == SpacerType.Both || SpacerType == SpacerType.Begin) {
-                    db.AppendLine(Spacer + " " + Name);
+                    builder.AppendLine(Spacer + " " + Name);
                 }
-                db.Append(Codes[levelIndex]);
-                db.AppendLine(now.ToString("yyyy-MM-dd HH:mm:ss.ffffff"));
-                db.AppendLine(GetMethodName(index));
+                builder.Append(Codes[levelIndex]);
+                builder.AppendLine(now.ToString("yyyy-MM-dd HH:mm:ss.ffffff"));
+                builder.AppendLine(GetMethodName(index));
                 if (message != null) {
-                    db.Append("Message : ");
-                    db.AppendLine(message);
+                    builder.Append("Message : ");
+                    builder.AppendLine(message);
                 }
                 if (ex != null) {
-                    db.AppendLine("Exception : ");
+                    builder.AppendLine("Exception : ");
                     var exstr = ex.ToString();
                     if (ex.InnerException != null) {
                         exstr = exstr.Replace(" ---> ", Environment.NewLine + " ---> ");
                     }
-                    db.AppendLine(exstr);
+                    builder.AppendLine(exstr);
                 }
             }
             if (_output_count == 1) {
                 if (SpacerType == SpacerType.Both || SpacerType == SpacerType.Begin) {
-                    db.AppendLine(string.Format("{0} {1} {2:[yyyy-MM-dd]}", Spacer, Name, now));
+                    builder.AppendLine(string.Format("{0} {1} {2:[yyyy-MM-dd]}", Spacer, Name, now));
                 }
-                db.AppendLine(GetMethodName(index));
+                builder.AppendLine(GetMethodName(index));
             }
             if (_output_count >= 1) {
-                db.Append(Codes[levelIndex]);
-                db.Append(now.ToString("[HH:mm:ss.ffffff] "));
-                db.AppendLine(message);
+                builder.Append(Codes[levelIndex]);
+                builder.Append(now.ToString("[HH:mm:ss.ffffff] "));
+                builder.AppendLine(message);
                 if (ex != null) {
                     var exstr = ex.ToString();
                     if (ex.InnerException != null) {
                         exstr = exstr.Replace(" ---> ", Environment.NewLine + " ---> ");
                     }
-                    db.AppendLine(exstr);
+                    builder.AppendLine(exstr);
                 }
                 _output_count += 1;
             }
             lock (this) {
-                OutputLog(path, fileName, now, db);
+                OutputLog(path, fileName, now, builder);
             } 
         }
 
@@ -643,7 +643,7 @@ namespace Curtain.Log
             return dir;
         }
 
-        private void OutputLog(string dir, string fileName, DateTime now, StringBuilder db)
+        private void OutputLog(string dir, string fileName, DateTime now, StringBuilder builder)
         {
             try {
                 if (!System.IO.Directory.Exists(dir)) {
@@ -665,17 +665,17 @@ namespace Curtain.Log
                 }
             } catch (Exception ex) {
                 WriteLine_Debug(this, ex.ToString());
-                db.AppendLine("Logger-Error:指定新日志文件出现异常。");
+                builder.AppendLine("Logger-Error:指定新日志文件出现异常。");
             }
 
             if (_output_count <= 0) {
                 if (this.SpacerType == SpacerType.Both) {
-                    db.AppendLine(Spacer);
+                    builder.AppendLine(Spacer);
                 } if (this.SpacerType == SpacerType.End) {
-                    db.AppendLine(Spacer + " " + Name);
+                    builder.AppendLine(Spacer + " " + Name);
                 }
             }
-            string msg = db.ToString();
+            string msg = builder.ToString();
             try {
                 Write_Debug(this, msg);
                 File.AppendAllText(fileName, msg, Encoding.UTF8);
