@@ -445,9 +445,9 @@ namespace Curtain.Helpers
                 default:
                     int sum = 0;
                     int power = value.Length;
-                    foreach (char _i in value)
+                    foreach (char digit in value)
                     {
-                        int _index = Array.IndexOf(CHAR_CODE, char.ToUpper(_i));
+                        int _index = Array.IndexOf(CHAR_CODE, char.ToUpper(digit));
                         sum += _index * (int)MathHelper.Pow(dec, --power);
                     }
                     return sum;
@@ -479,9 +479,9 @@ namespace Curtain.Helpers
                 default:
                     long sum = 0;
                     int power = value.Length;
-                    foreach (char _i in value)
+                    foreach (char digit in value)
                     {
-                        int _index = Array.IndexOf(CHAR_CODE, char.ToUpper(_i));
+                        int _index = Array.IndexOf(CHAR_CODE, char.ToUpper(digit));
                         sum += _index * (long)MathHelper.Pow(dec, --power);
                     }
                     return sum;
@@ -505,9 +505,9 @@ namespace Curtain.Helpers
             }
             decimal sum = 0;
             int power = value.Length;
-            foreach (char _i in value)
+            foreach (char digit in value)
             {
-                int _index = Array.IndexOf(CHAR_CODE, char.ToUpper(_i));
+                int _index = Array.IndexOf(CHAR_CODE, char.ToUpper(digit));
                 sum += _index * MathHelper.Pow(dec, --power);
             }
             return sum;
