@@ -70,11 +70,11 @@ namespace Curtain.Windows
                 if (allnics.Length == 0) return null;
 
                 List<String> slist = new List<String>();
-                foreach (var nics in allnics)
+                foreach (var nic in allnics)
                 {
-                    if (operationalStatus.HasValue == false || nics.OperationalStatus == operationalStatus.Value)
+                    if (operationalStatus.HasValue == false || nic.OperationalStatus == operationalStatus.Value)
                     {
-                        String st = nics.GetPhysicalAddress().ToString();
+                        String st = nic.GetPhysicalAddress().ToString();
                         if (st != null && st.Length == 12)
                             slist.Add(String.Format("{1}{2}{0}{3}{4}{0}{5}{6}{0}{7}{8}{0}{9}{10}{0}{11}{12}", connchar, st[0], st[1], st[2], st[3], st[4], st[5], st[6], st[7], st[8], st[9], st[10], st[11]));
                     }
