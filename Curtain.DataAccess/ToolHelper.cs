@@ -5,9 +5,9 @@ namespace Curtain.DataAccess
 {
     internal class ToolHelper
     {
-        public static void WriteLine_Debug(object soure, string message)
+        public static void WriteLine_Debug(object source, string message)
         {
-            Trace.WriteLine($"[{DateTime.Now:yyyy-MM-dd HH:mm:ss.ffffff}][{soure.GetType()}] : {message}");
+            Trace.WriteLine($"[{DateTime.Now:yyyy-MM-dd HH:mm:ss.ffffff}][{source.GetType()}] : {message}");
         }
     }
 }
