@@ -1244,14 +1244,14 @@ namespace Curtain.DataAccess
             int ret = 0;
             string sql = GetUpdateSqlStr(tableSource.TableName, parameters);
 
-            foreach (DataRowView table in data)
+            foreach (DataRowView rowView in data)
             {
                 foreach (var item in parameters)
                 {
                     if (string.IsNullOrEmpty(item.ParameterName))
                         continue;
 
-                    item.Value = table[item.SourceName];
+                    item.Value = rowView[item.SourceName];
                 }
                 ret += ExecuteNonQuery(sql, parameters);
             }
