@@ -179,18 +179,18 @@ namespace Curtain.DataAccess
             }
             catch (SqlException sqlException)
             {
-                StringBuilder builer = new StringBuilder();
-                builer.AppendLine("SqlException 对应的脚本为：");
-                builer.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
-                Exception CDAException = new CDASQLException(builer.ToString(), sqlException);
+                StringBuilder builder = new StringBuilder();
+                builder.AppendLine("SqlException 对应的脚本为：");
+                builder.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
+                Exception CDAException = new CDASQLException(builder.ToString(), sqlException);
                 throw (CDAException);
             }
             catch (Exception ex)
             {
-                StringBuilder builer = new StringBuilder();
-                builer.AppendLine("Exception 对应的脚本为：");
-                builer.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
-                Exception CDAException = new CDANonSQLException(builer.ToString(), ex);
+                StringBuilder builder = new StringBuilder();
+                builder.AppendLine("Exception 对应的脚本为：");
+                builder.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
+                Exception CDAException = new CDANonSQLException(builder.ToString(), ex);
                 throw (CDAException);
             }
         }
@@ -242,18 +242,18 @@ namespace Curtain.DataAccess
             }
             catch (SqlException sqlException)
             {
-                StringBuilder builer = new StringBuilder();
-                builer.AppendLine("SqlException 对应的脚本为：");
-                builer.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
-                Exception CDAException = new CDASQLException(builer.ToString(), sqlException);
+                StringBuilder builder = new StringBuilder();
+                builder.AppendLine("SqlException 对应的脚本为：");
+                builder.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
+                Exception CDAException = new CDASQLException(builder.ToString(), sqlException);
                 throw (CDAException);
             }
             catch (Exception ex)
             {
-                StringBuilder builer = new StringBuilder();
-                builer.AppendLine("Exception 对应的脚本为：");
-                builer.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
-                Exception CDAException = new CDANonSQLException(builer.ToString(), ex);
+                StringBuilder builder = new StringBuilder();
+                builder.AppendLine("Exception 对应的脚本为：");
+                builder.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
+                Exception CDAException = new CDANonSQLException(builder.ToString(), ex);
                 throw (CDAException);
             }
         }
@@ -294,18 +294,18 @@ namespace Curtain.DataAccess
             }
             catch (SqlException sqlException)
             {
-                StringBuilder builer = new StringBuilder();
-                builer.AppendLine("SqlException 对应的脚本为：");
-                builer.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
-                Exception CDAException = new CDASQLException(builer.ToString(), sqlException);
+                StringBuilder builder = new StringBuilder();
+                builder.AppendLine("SqlException 对应的脚本为：");
+                builder.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
+                Exception CDAException = new CDASQLException(builder.ToString(), sqlException);
                 throw (CDAException);
             }
             catch (Exception ex)
             {
-                StringBuilder builer = new StringBuilder();
-                builer.AppendLine("Exception 对应的脚本为：");
-                builer.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
-                Exception CDAException = new CDANonSQLException(builer.ToString(), ex);
+                StringBuilder builder = new StringBuilder();
+                builder.AppendLine("Exception 对应的脚本为：");
+                builder.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
+                Exception CDAException = new CDANonSQLException(builder.ToString(), ex);
                 throw (CDAException);
             }
         }
@@ -345,18 +345,18 @@ namespace Curtain.DataAccess
             }
             catch (SqlException sqlException)
             {
-                StringBuilder builer = new StringBuilder();
-                builer.AppendLine("SqlException 对应的脚本为：");
-                builer.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
-                Exception CDAException = new CDASQLException(builer.ToString(), sqlException);
+                StringBuilder builder = new StringBuilder();
+                builder.AppendLine("SqlException 对应的脚本为：");
+                builder.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
+                Exception CDAException = new CDASQLException(builder.ToString(), sqlException);
                 throw (CDAException);
             }
             catch (Exception ex)
             {
-                StringBuilder builer = new StringBuilder();
-                builer.AppendLine("Exception 对应的脚本为：");
-                builer.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
-                Exception CDAException = new CDANonSQLException(builer.ToString(), ex);
+                StringBuilder builder = new StringBuilder();
+                builder.AppendLine("Exception 对应的脚本为：");
+                builder.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
+                Exception CDAException = new CDANonSQLException(builder.ToString(), ex);
                 throw (CDAException);
             }
         }
@@ -394,18 +394,18 @@ namespace Curtain.DataAccess
             }
             catch (SqlException sqlException)
             {
-                StringBuilder builer = new StringBuilder();
-                builer.AppendLine("SqlException 对应的脚本为：");
-                builer.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
-                Exception CDAException = new CDASQLException(builer.ToString(), sqlException);
+                StringBuilder builder = new StringBuilder();
+                builder.AppendLine("SqlException 对应的脚本为：");
+                builder.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
+                Exception CDAException = new CDASQLException(builder.ToString(), sqlException);
                 throw (CDAException);
             }
             catch (Exception ex)
             {
-                StringBuilder builer = new StringBuilder();
-                builer.AppendLine("Exception 对应的脚本为：");
-                builer.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
-                Exception CDAException = new CDANonSQLException(builer.ToString(), ex);
+                StringBuilder builder = new StringBuilder();
+                builder.AppendLine("Exception 对应的脚本为：");
+                builder.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
+                Exception CDAException = new CDANonSQLException(builder.ToString(), ex);
                 throw (CDAException);
             }
         }
@@ -542,11 +542,11 @@ namespace Curtain.DataAccess
                 return sql;
             }
 
-            StringBuilder builer = new StringBuilder();
-            builer.AppendLine(sql);
+            StringBuilder builder = new StringBuilder();
+            builder.AppendLine(sql);
             foreach (var parameter in parameters)
             {
-                builer.AppendLine(parameter.ToLogString());
+                builder.AppendLine(parameter.ToLogString());
                 if (parameter.DbParameter == null)
                 {
                     continue;
@@ -583,9 +583,9 @@ namespace Curtain.DataAccess
                     commandText = commandText.Replace(parameterName, (parameter.Value == null || parameter.Value == DBNull.Value) ? "NULL" : "N'" + parameter.Value.ToString() + "'");
                 }
             }
-            builer.Append(commandText);
+            builder.Append(commandText);
 
-            return builer.ToString();
+            return builder.ToString();
         }
 
         /// <summary>
@@ -601,16 +601,16 @@ namespace Curtain.DataAccess
                 return spName;
             }
 
-            StringBuilder builer = new StringBuilder();
-            builer.AppendLine(spName);
+            StringBuilder builder = new StringBuilder();
+            builder.AppendLine(spName);
 
-            StringBuilder builerForSp = new StringBuilder();
-            builerForSp.AppendLine("DECLARE @return_value int");
-            builerForSp.AppendLine("EXEC    @return_value = [" + spName + "]");
+            StringBuilder builderForSp = new StringBuilder();
+            builderForSp.AppendLine("DECLARE @return_value int");
+            builderForSp.AppendLine("EXEC    @return_value = [" + spName + "]");
 
             foreach (var parameter in parameters)
             {
-                builer.AppendLine(parameter.ToLogString());
+                builder.AppendLine(parameter.ToLogString());
                 if (parameter.DbParameter == null)
                 {
                     continue;
@@ -619,30 +619,30 @@ namespace Curtain.DataAccess
                 int intDataType = (int)parameter.DataType;
                 if (intDataType < 140)
                 {//基本类型
-                    builerForSp.AppendLine("        " + parameterName + " = " + (parameter.Value == null || parameter.Value == DBNull.Value ? "NULL" : parameter.Value.ToString()) + ",");
+                    builderForSp.AppendLine("        " + parameterName + " = " + (parameter.Value == null || parameter.Value == DBNull.Value ? "NULL" : parameter.Value.ToString()) + ",");
                 }
                 else if (intDataType < 160 || intDataType == (int)DataType.Date)
                 {//日期时间类型，date包含在时间时间类型中
-                    builerForSp.AppendLine("        " + parameterName + " = " + (parameter.Value == null || parameter.Value == DBNull.Value ? "NULL" : "N'" + parameter.Value.ToString() + "'") + ",");
+                    builderForSp.AppendLine("        " + parameterName + " = " + (parameter.Value == null || parameter.Value == DBNull.Value ? "NULL" : "N'" + parameter.Value.ToString() + "'") + ",");
                 }
                 else if (intDataType < 170)
                 {//二进制
-                    builerForSp.AppendLine("        " + parameterName + " = " + (parameter.Value == null || parameter.Value == DBNull.Value ? "NULL" : "N'" + parameter.Value.ToString() + "'") + ",");
+                    builderForSp.AppendLine("        " + parameterName + " = " + (parameter.Value == null || parameter.Value == DBNull.Value ? "NULL" : "N'" + parameter.Value.ToString() + "'") + ",");
                 }
                 else if (intDataType < 180)
                 {//字符型
-                    builerForSp.AppendLine("        " + parameterName + " = " + (parameter.Value == null || parameter.Value == DBNull.Value ? "NULL" : "'" + parameter.Value.ToString() + "'") + ",");
+                    builderForSp.AppendLine("        " + parameterName + " = " + (parameter.Value == null || parameter.Value == DBNull.Value ? "NULL" : "'" + parameter.Value.ToString() + "'") + ",");
                 }
                 else
                 {//其它类型
-                    builerForSp.AppendLine("        " + parameterName + " = " + (parameter.Value == null || parameter.Value == DBNull.Value ? "NULL" : "N'" + parameter.Value.ToString() + "'") + ",");
+                    builderForSp.AppendLine("        " + parameterName + " = " + (parameter.Value == null || parameter.Value == DBNull.Value ? "NULL" : "N'" + parameter.Value.ToString() + "'") + ",");
                 }
             }
 
-            builerForSp.Append("SELECT  'Return Value' = @return_value");
+            builderForSp.Append("SELECT  'Return Value' = @return_value");
 
-            builer.Append(builerForSp);
-            return builer.ToString();
+            builder.Append(builderForSp);
+            return builder.ToString();
         }
 
         /// <summary>
