@@ -124,8 +124,7 @@ namespace Curtain.DataAccess
             }
             catch (Exception ex)
             {
-                ex = new CDANonSQLException("在事务中创建保存点[" + savepointName + "]时出现异常。", ex);
-                throw (ex);
+                throw new CDANonSQLException("在事务中创建保存点[" + savepointName + "]时出现异常。", ex);
             }
         }
 
@@ -143,8 +142,7 @@ namespace Curtain.DataAccess
             }
             catch (Exception ex)
             {
-                ex = new CDANonSQLException("回滚数据库事物[" + savepointName + "]时出现异常。", ex);
-                throw (ex);
+                throw new CDANonSQLException("回滚数据库事物[" + savepointName + "]时出现异常。", ex);
             }
         }
 
@@ -182,16 +180,14 @@ namespace Curtain.DataAccess
                 StringBuilder builder = new StringBuilder();
                 builder.AppendLine("SqlException 对应的脚本为：");
                 builder.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
-                Exception CDAException = new CDASQLException(builder.ToString(), sqlException);
-                throw (CDAException);
+                throw new CDASQLException(builder.ToString(), sqlException);
             }
             catch (Exception ex)
             {
                 StringBuilder builder = new StringBuilder();
                 builder.AppendLine("Exception 对应的脚本为：");
                 builder.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
-                Exception CDAException = new CDANonSQLException(builder.ToString(), ex);
-                throw (CDAException);
+                throw new CDANonSQLException(builder.ToString(), ex);
             }
         }
         /// <summary>
@@ -245,16 +241,14 @@ namespace Curtain.DataAccess
                 StringBuilder builder = new StringBuilder();
                 builder.AppendLine("SqlException 对应的脚本为：");
                 builder.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
-                Exception CDAException = new CDASQLException(builder.ToString(), sqlException);
-                throw (CDAException);
+                throw new CDASQLException(builder.ToString(), sqlException);
             }
             catch (Exception ex)
             {
                 StringBuilder builder = new StringBuilder();
                 builder.AppendLine("Exception 对应的脚本为：");
                 builder.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
-                Exception CDAException = new CDANonSQLException(builder.ToString(), ex);
-                throw (CDAException);
+                throw new CDANonSQLException(builder.ToString(), ex);
             }
         }
         /// <summary>
@@ -297,16 +291,14 @@ namespace Curtain.DataAccess
                 StringBuilder builder = new StringBuilder();
                 builder.AppendLine("SqlException 对应的脚本为：");
                 builder.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
-                Exception CDAException = new CDASQLException(builder.ToString(), sqlException);
-                throw (CDAException);
+                throw new CDASQLException(builder.ToString(), sqlException);
             }
             catch (Exception ex)
             {
                 StringBuilder builder = new StringBuilder();
                 builder.AppendLine("Exception 对应的脚本为：");
                 builder.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
-                Exception CDAException = new CDANonSQLException(builder.ToString(), ex);
-                throw (CDAException);
+                throw new CDANonSQLException(builder.ToString(), ex);
             }
         }
         //execute reader
@@ -348,16 +340,14 @@ namespace Curtain.DataAccess
                 StringBuilder builder = new StringBuilder();
                 builder.AppendLine("SqlException 对应的脚本为：");
                 builder.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
-                Exception CDAException = new CDASQLException(builder.ToString(), sqlException);
-                throw (CDAException);
+                throw new CDASQLException(builder.ToString(), sqlException);
             }
             catch (Exception ex)
             {
                 StringBuilder builder = new StringBuilder();
                 builder.AppendLine("Exception 对应的脚本为：");
                 builder.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
-                Exception CDAException = new CDANonSQLException(builder.ToString(), ex);
-                throw (CDAException);
+                throw new CDANonSQLException(builder.ToString(), ex);
             }
         }
 
@@ -397,16 +387,14 @@ namespace Curtain.DataAccess
                 StringBuilder builder = new StringBuilder();
                 builder.AppendLine("SqlException 对应的脚本为：");
                 builder.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
-                Exception CDAException = new CDASQLException(builder.ToString(), sqlException);
-                throw (CDAException);
+                throw new CDASQLException(builder.ToString(), sqlException);
             }
             catch (Exception ex)
             {
                 StringBuilder builder = new StringBuilder();
                 builder.AppendLine("Exception 对应的脚本为：");
                 builder.Append(GetCommandTextWithParameters(commandType, commandText, newSql, parameters));
-                Exception CDAException = new CDANonSQLException(builder.ToString(), ex);
-                throw (CDAException);
+                throw new CDANonSQLException(builder.ToString(), ex);
             }
         }
         /// <summary>
