@@ -261,8 +261,7 @@ namespace Curtain.DataAccess
             if (array != null)
             {
                 System.Text.StringBuilder buff = new System.Text.StringBuilder("[");
-                Array array2 = this.Value as Array;
-                foreach (var item in (array2 as System.Collections.IEnumerable))
+                foreach (var item in array)
                 {
                     if (buff.Length > 1) { buff.Append(","); }
                     buff.Append(item);
