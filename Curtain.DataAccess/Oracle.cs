@@ -554,7 +554,7 @@ namespace Curtain.DataAccess
                     }
                     else
                     {
-                        if (type < 160 || type == 180)
+                        if (type < 160 || type == (int)DataType.GUID)
                         {
                             commandText = commandText.Replace(parameterName, (parameter.Value == null || parameter.Value == System.DBNull.Value) ? "NULL" : "'" + parameter.Value.ToString() + "'");
                         }
@@ -622,7 +622,7 @@ namespace Curtain.DataAccess
                     }
                     else
                     {
-                        if (type < 160 || type == 180)
+                        if (type < 160 || type == (int)DataType.GUID)
                         {
                             v = (p.Value == null || p.Value == System.DBNull.Value) ? "NULL" : "'" + p.Value.ToString() + "'";
                         }

@@ -352,7 +352,7 @@ namespace Curtain.DataAccess
             {
                 if (typeCode < 140)
                     return result;
-                if (typeCode < 170 || typeCode == 180)
+                if (typeCode < 170 || typeCode == (int)DataType.GUID)
                     return "'" + result + "'";
                 if (typeCode < 180)
                 {

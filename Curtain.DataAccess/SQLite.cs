@@ -553,7 +553,7 @@ namespace Curtain.DataAccess
                     {
                         commandText = commandText.Replace(name, (parameter.Value == null || parameter.Value == DBNull.Value) ? "NULL" : parameter.Value.ToString());
                     }
-                    else if (dataType < 160 || dataType == 180)
+                    else if (dataType < 160 || dataType == (int)DataType.GUID)
                     {
                         commandText = commandText.Replace(name, (parameter.Value == null || parameter.Value == DBNull.Value) ? "NULL" : "N'" + parameter.Value.ToString() + "'");
                     }
@@ -610,7 +610,7 @@ namespace Curtain.DataAccess
                     {
                         strBuilderText.AppendLine("        " + name + " = " + ((parameter.Value == null || parameter.Value == DBNull.Value) ? "NULL" : parameter.Value.ToString()) + ",");
                     }
-                    else if (dataType < 160 || dataType == 180)
+                    else if (dataType < 160 || dataType == (int)DataType.GUID)
                     {
                         strBuilderText.AppendLine("        " + name + " = " + ((parameter.Value == null || parameter.Value == DBNull.Value) ? "NULL" : "N'" + parameter.Value.ToString() + "'") + ",");
                     }
