@@ -26,7 +26,7 @@ namespace Curtain.DataAccess
         /// <summary>
         /// 参数前坠
         /// </summary>
-        public new const char Parameter_Prefix = '@';
+        public const char Parameter_Prefix = '@';
 
         /// <summary>
         /// 连接字符串格式
