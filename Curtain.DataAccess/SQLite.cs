@@ -475,9 +475,7 @@ namespace Curtain.DataAccess
         /// <param name="sql">Sql.</param>
         public override string GetSelectPageBeginSql(int begin, int size, string sql)
         {
-            string pageSql = $"{sql} limit {size} offset {begin}";
-
-            return pageSql;
+            return $"{sql} limit {size} offset {begin}";
         }
 
         /// <summary>
@@ -486,8 +484,7 @@ namespace Curtain.DataAccess
         /// <returns>The last insert ID.</returns>
         public override object GetLastInsertID()
         {
-            string sql = "select last_insert_rowid()";
-            return ExecuteScalar(sql);
+            return ExecuteScalar("select last_insert_rowid()");
         }
 
         #endregion
