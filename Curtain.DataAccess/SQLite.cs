@@ -7,7 +7,6 @@ using System.Data.SQLite;
 using System.Linq;
 using System.Text;
 
-using Curtain.DataAccess.Interface;
 using Curtain.DataAccess.SqlHelpers;
 
 namespace Curtain.DataAccess

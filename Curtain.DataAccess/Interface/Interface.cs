@@ -1,4 +1,0 @@
-namespace Curtain.DataAccess.Interface
-{
-    /* SQLite.cs 引用此命名空间；接口 IDataAccess、IDataAccessBase 在 Curtain.DataAccess 中 */
-}
