@@ -430,17 +430,17 @@ namespace Curtain.DataAccess
             string sql;
             if (string.IsNullOrWhiteSpace(orderby))
             {
-                string where1;
+                string rownumWhere;
                 if (string.IsNullOrWhiteSpace(where))
                 {
-                    where1 = $"rownum <= {end}";
+                    rownumWhere = $"rownum <= {end}";
                 }
                 else
                 {
-                    where1 = $"({where}) and rownum <= {end}";
+                    rownumWhere = $"({where}) and rownum <= {end}";
                 }
 
-                sql = "select rownum as rowno, " + select + " from " + from + " where " + where1;
+                sql = "select rownum as rowno, " + select + " from " + from + " where " + rownumWhere;
                 if (begin > 0)
                 {
                     sql = $"select * from ({sql}) t_end where t_end.rowno > {begin}";
