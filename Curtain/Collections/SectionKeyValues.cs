@@ -143,7 +143,7 @@ namespace Curtain.Collections
         /// <returns>true，包含指定段落下的指定键值，false，不含指定段落下的指定键值。</returns>
         public bool ContainsKey(TSection section, TKey key)
         {
-            return _sectionKeyValues.ContainsKey(section) && _sectionKeyValues[section].ContainsKey(key);
+            return _sectionKeyValues.ContainsKey(section) && _sectionKeyValues[section] != null && _sectionKeyValues[section].ContainsKey(key);
         }
         /// <summary>
         /// 取得包含指定键的段落列表。
@@ -279,7 +279,7 @@ namespace Curtain.Collections
             {
                 if (i++ > 0) builder.Append(",");
                 KeyValuePair<TSection, KeyValues<TKey, TValue>> item = (KeyValuePair<TSection, KeyValues<TKey, TValue>>)enumerator.Current;
-                builder.Append("{" + item.Key.ToString() + ":" + item.Value.ToString() + "}");
+                builder.Append("{" + item.Key.ToString() + ":" + item.Value?.ToString() + "}");
             }
             builder.Append("]}");
             return builder.ToString();

@@ -58,7 +58,10 @@ namespace Curtain.Collections
                     if (objType.IsSubclassOf(type) || type.IsAssignableFrom(objType))
                         value = (T)obj;
                     else
+                    {
                         value = default(T);
+                        return false;
+                    }
                 }
                 return true;
             }

@@ -17,8 +17,8 @@ namespace Curtain.Helpers
         /// <returns>计算结果</returns>
         public static decimal Pow(int x, int y)
         {
-            if (x == 0) return decimal.Zero;
             if (y == 0) return decimal.One;
+            if (x == 0) return decimal.Zero;
 
             decimal result = decimal.One;
             if (y > 0)

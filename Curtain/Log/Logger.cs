@@ -24,7 +24,7 @@ namespace Curtain.Log
         private static Logger _defaultLogger = null;
         private static int _defaultFileExistDays = 60;
 
-        private int _fileExistDays = -1;
+        private int _fileExistDays = _defaultFileExistDays;
         private int _fileMaxSize = 10;
         private long _fileMaxSizeB = 10 * 1024 * 1024;/* 10M */
         private LoggerLevel _levels;
@@ -206,7 +206,7 @@ namespace Curtain.Log
             set {
                 if (value > 0) {
                     _fileMaxSize = value;
-                    _fileMaxSizeB = value * 1024 * 1024;
+                    _fileMaxSizeB = value * 1024L * 1024;
                 } else {
                     _fileMaxSize = 0;
                     _fileMaxSizeB = 0;
@@ -564,7 +564,7 @@ namespace Curtain.Log
                 }
                 builder.Append(Codes[levelIndex]);
                 builder.AppendLine(now.ToString("yyyy-MM-dd HH:mm:ss.ffffff"));
-                builder.AppendLine(GetMethodName(index));
+                builder.AppendLine(GetMethodName(index + StackFrameIndex));
                 if (message != null) {
                     builder.Append("Message : ");
                     builder.AppendLine(message);
@@ -582,7 +582,7 @@ namespace Curtain.Log
                 if (SpacerType == SpacerType.Both || SpacerType == SpacerType.Begin) {
                     builder.AppendLine(string.Format("{0} {1} {2:[yyyy-MM-dd]}", Spacer, Name, now));
                 }
-                builder.AppendLine(GetMethodName(index));
+                builder.AppendLine(GetMethodName(index + StackFrameIndex));
             }
             if (_output_count >= 1) {
                 builder.Append(Codes[levelIndex]);

@@ -77,7 +77,7 @@ namespace Curtain.Tests.Core
             Assert.Null(attributes.GetValue<string>("n"));
             Assert.True(attributes.TryGetValue("s", out string s));
             Assert.Equal("text", s);
-            Assert.True(attributes.TryGetValue("s", out int wrongType));
+            Assert.False(attributes.TryGetValue("s", out int wrongType));
             Assert.Equal(0, wrongType);
             Assert.False(attributes.TryGetValue("none", out string _));
 
