@@ -282,7 +282,7 @@ namespace Curtain.Net.Sockets.PLC
                     state.Result.Successed = false;
                     state.Result.Message = "c:send callback " + exc.Message;
                     state.Result.MessageDetail = exc.ToString();
-                    Socket.Close();
+                    Socket?.Close();
                     Socket = null;
                     state.Set();
                 }
@@ -434,7 +434,7 @@ namespace Curtain.Net.Sockets.PLC
                     state.Result.Successed = false;
                     state.Result.Message = "c:receive callback " + exc.Message;
                     state.Result.MessageDetail = exc.ToString();
-                    Socket.Close();
+                    Socket?.Close();
                     Socket = null;
                     state.Set();
                 }

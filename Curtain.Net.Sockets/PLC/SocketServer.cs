@@ -42,9 +42,9 @@ namespace Curtain.Net.Sockets.PLC
         public int Repeated { get { return _repeated; }
             set
             {
-                if (value<0)
+                if (value<1)
                 {
-                    _repeated = 0;
+                    _repeated = 1;
                     return;
                 }
                 if (value>20)
@@ -576,6 +576,7 @@ namespace Curtain.Net.Sockets.PLC
         {
             var message = new ServerMessageEventArgs()
             { Type = ServerMessageType.Trace, Code = "CNS-T-005", Message = $"客户端 {rs.Client} 发送超时", Client = rs.Client, Server = rs.Client.Server };
+            CloseClientSocket(rs);
             OnServerMessage(message);
         }
         /// <summary>

@@ -15,6 +15,7 @@ namespace Curtain.Net.Sockets.PLC
             //注册异步超时操作  
             var registeredWaitHandle = ThreadPool.RegisterWaitForSingleObject(result.AsyncWaitHandle, WatchTimeOut, stateInfo, timeout, true);
             stateInfo.RegisteredWaitHandle = registeredWaitHandle;//传递超时句柄 
+            if (result.IsCompleted) registeredWaitHandle.Unregister(null);//已完成时监视可能先于句柄保存执行，在此释放
 
             return result;
 

@@ -17,7 +17,7 @@ namespace Curtain.Net.Sockets.PLC.ThreadLock
         /// </summary>
         /// <param name="timeout">等待获取写访问权限的时间（以毫秒为单位），或者值为 -1 (System.Threading.Timeout.Infinite)，表示无限期地等待。</param>
         /// <returns>如果线程已经获取写访问权限，则为 true；否则为 false。</returns>
-        public bool Lock(int timeout = -1) => Locked = TryEnterWriteLock(timeout);
+        public bool Lock(int timeout = -1) => TryEnterWriteLock(timeout) ? Locked = true : false;
 
         /// <summary>
         /// 解锁

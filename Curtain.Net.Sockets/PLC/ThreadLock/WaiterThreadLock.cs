@@ -46,7 +46,7 @@ namespace Curtain.Net.Sockets.PLC.ThreadLock
             }
             else
             {
-                return Locked = _waiterLock.WaitOne(timeout);
+                return _waiterLock.WaitOne(timeout) ? Locked = true : false;
             }
         }
 

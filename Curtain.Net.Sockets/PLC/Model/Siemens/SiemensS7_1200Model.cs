@@ -76,7 +76,7 @@ namespace Curtain.Net.Sockets.PLC.Model.Siemens
             {
                 if (plc_m.HeadBytes != null && plc_m.HeadBytes.Length == HeadLength)
                 {
-                    return plc_m.HeadBytes[3] - 4;
+                    return plc_m.HeadBytes[2] * 256 + plc_m.HeadBytes[3] - 4;
                 }
                 else
                 {

@@ -241,7 +241,7 @@ namespace Curtain.Net.Sockets.PLC.Model.Siemens
                     }
                     else if (type == typeof(string))
                     {
-                        value = System.Text.Encoding.ASCII.GetString(contentBytes);
+                        value = (encoding ?? System.Text.Encoding.ASCII).GetString(contentBytes);
                     }
                     else if (type == typeof(bool[]))
                     {
