@@ -33,15 +33,15 @@ namespace ALVITIA.EvbeRel.WebMes
             {
                 string code = dr["code"].ToString();
                 jsonStr += "{";
-                jsonStr += "\"id\":\"" + dr["id"].ToString() + "\",";
-                jsonStr += "\"text\":\"" + dr["text"].ToString() + "\"";
+                jsonStr += "\"id\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(dr["id"].ToString()) + "\",";
+                jsonStr += "\"text\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(dr["text"].ToString()) + "\"";
                 if (dt.Columns.Contains("state"))
                 {
-                    jsonStr += ",\"state\":\"" + dr["state"].ToString() + "\"";
+                    jsonStr += ",\"state\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(dr["state"].ToString()) + "\"";
                 }
                 if (dt.Columns.Contains("url"))
                 {
-                    jsonStr += ",\"attributes\":{\"url\":\"" + dr["url"].ToString() + "\"}";
+                    jsonStr += ",\"attributes\":{\"url\":\"" + System.Web.HttpUtility.JavaScriptStringEncode(dr["url"].ToString()) + "\"}";
                 }
                 jsonStr += TableToEasyUITree(dt, code, pLen).TrimEnd(',');
                 jsonStr += "},";

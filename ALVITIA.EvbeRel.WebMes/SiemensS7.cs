@@ -93,12 +93,18 @@ namespace ALVITIA.EvbeRel.WebMes
             SocketClient<SiemensS7_1200Model> client1200 = new SocketClient<SiemensS7_1200Model>(); //创建实例
             client1200.Connect(ip, 102); //连接设备
 
-            //写入D区地址
-            PLCResult plcRes = client1200.Write<T>("D", db, (T)value);
-
-            //关闭连接
-            client1200.Close();
-            client1200.Dispose();
+            PLCResult plcRes;
+            try
+            {
+                //写入D区地址
+                plcRes = client1200.Write<T>("D", db, (T)value);
+            }
+            finally
+            {
+                //关闭连接
+                client1200.Close();
+                client1200.Dispose();
+            }
 
             return plcRes;
         }
@@ -133,12 +139,18 @@ namespace ALVITIA.EvbeRel.WebMes
             SocketClient<SiemensS7_200SmartModel> client200 = new SocketClient<SiemensS7_200SmartModel>(); //创建实例
             client200.Connect(ip, 102); //连接设备
 
-            //写入指定地址
-            PLCResult plcRes = client200.Write<T>(code, number, (T)value);
-
-            //关闭连接
-            client200.Close();
-            client200.Dispose();
+            PLCResult plcRes;
+            try
+            {
+                //写入指定地址
+                plcRes = client200.Write<T>(code, number, (T)value);
+            }
+            finally
+            {
+                //关闭连接
+                client200.Close();
+                client200.Dispose();
+            }
 
             return plcRes;
         }
