@@ -16,7 +16,7 @@ namespace Curtain.DataAccess
 
         #region kernel32操作INI文件 DllImport
         [DllImport("kernel32", EntryPoint = "WritePrivateProfileString")]
-        private static extern long WritePrivateProfileString(string section, string key, byte[] value, string filePath);
+        private static extern int WritePrivateProfileString(string section, string key, byte[] value, string filePath);
         [DllImport("kernel32", EntryPoint = "GetPrivateProfileString")]
         private static extern int GetPrivateProfileString(string section, string key, byte[] defValue, byte[] refValue, int size, string filePath);
         #endregion
@@ -200,7 +200,7 @@ namespace Curtain.DataAccess
                 if (n++ > 0)
                     stringBuilder.Append(",");
                 var item = (KeyValuePair<TKey, TValue>)enumerator.Current;
-                stringBuilder.Append("{" + item.Key.ToString() + ":" + item.Value.ToString() + "}");
+                stringBuilder.Append("{" + item.Key.ToString() + ":" + item.Value?.ToString() + "}");
             }
             stringBuilder.Append("]}");
             return stringBuilder.ToString();

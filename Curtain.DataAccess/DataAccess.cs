@@ -438,7 +438,7 @@ namespace Curtain.DataAccess
 
             int count = Regex.Replace(selectSql, @"\s", " ").IndexOf(" from "); // from 可在新行开始
 
-            var ss = selectSql.Substring(0, count).Replace("select", "").Replace("\r\n", "").Replace("\n", "").Split(',');
+            var ss = Regex.Replace(selectSql.Substring(0, count), @"^\s*select\b", "").Replace("\r\n", "").Replace("\n", "").Split(',');
             foreach (string s in ss)
             {
                 if (string.IsNullOrWhiteSpace(s))

@@ -108,6 +108,10 @@ namespace Curtain.DataAccess
                 throw new ArgumentNullException("connectionString");
             }
             this._connectionString = connectionString;
+            if (this._connection != null && this._connection.State == ConnectionState.Closed)
+            {
+                this._connection.ConnectionString = connectionString;
+            }
             Open(beginTransaction);
         }
 
