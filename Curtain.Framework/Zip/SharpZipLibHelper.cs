@@ -138,7 +138,7 @@ namespace Curtain.Framework.Zip
                     using (var fileStream = File.Open(tozipFile, FileMode.Open, FileAccess.Read))
                     {
                         ZipInn(fileStream, zipedStream, Path.GetFileName(tozipFile), zipPassword, level);
-                        return (int)fileStream.Length;
+                        return (int)Math.Min(fileStream.Length, int.MaxValue);
                     }
                 }
             }
@@ -210,7 +210,7 @@ namespace Curtain.Framework.Zip
         private static void ZipStep(string tozipDirectory, ZipOutputStream zipStream, string parentPath)
         {
             string[] filenames = Directory.GetFileSystemEntries(tozipDirectory);
-            var directoryEntry = new ZipEntry(parentPath + Path.DirectorySeparatorChar.ToString());
+            var directoryEntry = new ZipEntry(ZipEntry.CleanName(parentPath + Path.DirectorySeparatorChar.ToString()));
             zipStream.PutNextEntry(directoryEntry);
             foreach (string file in filenames)
             {
@@ -223,7 +223,7 @@ namespace Curtain.Framework.Zip
                 {
                     using (FileStream stream = File.Open(file, FileMode.Open, FileAccess.Read))
                     {
-                        ZipEntry entry = new ZipEntry(Path.Combine(parentPath, Path.GetFileName(file)));
+                        ZipEntry entry = new ZipEntry(ZipEntry.CleanName(Path.Combine(parentPath, Path.GetFileName(file))));
                         zipStream.PutNextEntry(entry);
                         stream.CopyTo(zipStream);
                     }

@@ -276,7 +276,7 @@ namespace Curtain.Framework.Barcode.QRCode
                 {
                     for (int x = 0; x < data.Size; x++)
                     {
-                        var color = data[x, y] ? options.ForeColor : options.BackColor;
+                        var color = data[x, y] ? (options?.ForeColor ?? Color.Black) : (options?.BackColor ?? Color.White);
                         bytes[posInc++] = color.B;
                         bytes[posInc++] = color.G;
                         bytes[posInc++] = color.R;
