@@ -143,7 +143,8 @@ namespace Curtain.Collections
         /// <returns>true，包含指定段落下的指定键值，false，不含指定段落下的指定键值。</returns>
         public bool ContainsKey(TSection section, TKey key)
         {
-            return _sectionKeyValues.ContainsKey(section) && _sectionKeyValues[section] != null && _sectionKeyValues[section].ContainsKey(key);
+            KeyValues<TKey, TValue> keyValues = _sectionKeyValues[section];
+            return keyValues != null && keyValues.ContainsKey(key);
         }
         /// <summary>
         /// 取得包含指定键的段落列表。

@@ -564,7 +564,7 @@ namespace Curtain.Log
                 }
                 builder.Append(Codes[levelIndex]);
                 builder.AppendLine(now.ToString("yyyy-MM-dd HH:mm:ss.ffffff"));
-                builder.AppendLine(GetMethodName(index + StackFrameIndex));
+                builder.AppendLine(GetMethodName(index));
                 if (message != null) {
                     builder.Append("Message : ");
                     builder.AppendLine(message);
@@ -582,7 +582,7 @@ namespace Curtain.Log
                 if (SpacerType == SpacerType.Both || SpacerType == SpacerType.Begin) {
                     builder.AppendLine(string.Format("{0} {1} {2:[yyyy-MM-dd]}", Spacer, Name, now));
                 }
-                builder.AppendLine(GetMethodName(index + StackFrameIndex));
+                builder.AppendLine(GetMethodName(index));
             }
             if (_output_count >= 1) {
                 builder.Append(Codes[levelIndex]);
@@ -604,6 +604,7 @@ namespace Curtain.Log
 
         private string GetMethodName(int index)
         {
+            index += StackFrameIndex;
             try {
                 var st = new StackTrace(false);
                 if (st != null) {
